@@ -149,4 +149,23 @@ namespace QUAVIREX.NFSe.Business
         [Description("Homologação")]
         Homologacao = 1
     }
+
+    /// <summary>
+    /// Natureza da operação do RPS/NFSe (ABRASF 1.00), values 1 to 6 as the schema defines them.
+    /// </summary>
+    public enum TipoNaturezaOperacao
+    {
+        [Description("Tributação no município")]
+        TributacaoNoMunicipio = 1,
+        [Description("Tributação fora do município")]
+        TributacaoForaDoMunicipio = 2,
+        [Description("Isenção")]
+        Isencao = 3,
+        [Description("Imune")]
+        Imune = 4,
+        [Description("Exigibilidade suspensa por decisão judicial")]
+        ExigibilidadeSuspensaDecisaoJudicial = 5,
+        [Description("Exigibilidade suspensa por procedimento administrativo")]
+        ExigibilidadeSuspensaProcedimentoAdministrativo = 6
+    }
 }

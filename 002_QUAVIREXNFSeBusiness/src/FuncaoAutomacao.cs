@@ -674,7 +674,7 @@ namespace QUAVIREX.NFSe.Business
             try
             {
                 // Signing writes "ass-"+LoteStr. Schema validation is then run on the file named
-                // LoteStr, and any message it returns marks the batch LoteForaDaEspecificacao.
+                // LoteStr, and any message it returns marks the batch XMLForaDaEspecificacao.
                 CodigoDoResultado = NFSeUtils.AssinaXML(oParam.certificado, oParam.pastaSaida + LoteStr, "LoteRps", "lote-", "ass-lote-",oParam.usaWService);
 
                 if (CodigoDoResultado == (int)TipoCodigoSituacaoRPS.Validado)
@@ -684,12 +684,12 @@ namespace QUAVIREX.NFSe.Business
 
                     if (sRetVal != String.Empty)
                     {
-                        CodigoDoResultado = (int)TipoCodigoSituacaoRPS.LoteForaDaEspecificacao;
+                        CodigoDoResultado = (int)TipoCodigoSituacaoRPS.XMLForaDaEspecificacao;
                         DescricaoErros = sRetVal;
                     }
                     else if (sRetVal == "NotFound")
                     {
-                        CodigoDoResultado = (int)TipoCodigoSituacaoRPS.ArquivoXSDNaoEncontrado;
+                        CodigoDoResultado = (int)TipoCodigoSituacaoRPS.ArquivoValidacaoNaoEncontrado;
                     }
                 }
             }

@@ -54,8 +54,8 @@ namespace QUAVIREX.NFSe.Visual
         /// </summary>
         private void reportViewer_Print(object sender,System.ComponentModel.CancelEventArgs e)
         {
-            NFSe oNFSe = (NFSe)NFSeDAL.Instance.Find(this.NumeroNFSe + "|" + Program.oParam.empresa, Program.globalManager);
-            oNFSe.codigoSituacao = TipoCodigoSituacaoNFSe.Concluded;//Status 1
+            Business.NFSe oNFSe = (Business.NFSe)NFSeDAL.Instance.Find(this.NumeroNFSe + "|" + Program.oParam.empresa, Program.globalManager);
+            oNFSe.codigoSituacao = TipoCodigoSituacaoNFSe.Impressa;//Status 1
             oNFSe.Save(Program.globalManager);
 
         }

@@ -1,0 +1,120 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using Npgsql;
+using QUAVIREX.NFSe.Business;
+using Xunit;
+
+namespace QUAVIREX.NFSe.Tests
+{
+    /// <summary>
+    /// Shared test environment: its own database (schema.sql and a Parametros row), folders and
+    /// signing certificate; the program's own start (Program.Inicializa) connects and loads the
+    /// company's Parametro.
+    /// </summary>
+    public class Ambiente
+    {
+        public const string Empresa = "11222333000181";
+        public const string NomeCertificado = "QUAVIREX NFSE TESTE";
+        public const string Raiz = "/tmp/nfse-tests/";
+        public static string Pasta(string nome) { return Raiz + nome + "/"; }
+        public static string PastaWin(string nome) { return ("/tmp/nfse-tests/" + nome + "/").Replace('/', '\\'); }
+
+        public Ambiente()
+        {
+            CriaCertificado();
+            CriaBanco();
+            Limpa();
+        }
+
+        static string Conexao(string banco)
+        {
+            return "Host=127.0.0.1;Username=nfse;Password=nfse;Database=" + banco;
+        }
+
+        public static void Executa(string sql, params object[] valores)
+        {
+            using (var cn = new NpgsqlConnection(Conexao("nfse_test")))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand(sql, cn);
+                for (int i = 0; i < valores.Length; i++) cmd.Parameters.AddWithValue("p" + i, valores[i]);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static object Consulta(string sql, params object[] valores)
+        {
+            using (var cn = new NpgsqlConnection(Conexao("nfse_test")))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand(sql, cn);
+                for (int i = 0; i < valores.Length; i++) cmd.Parameters.AddWithValue("p" + i, valores[i]);
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        static void CriaBanco()
+        {
+            using (var cn = new NpgsqlConnection(Conexao("postgres")))
+            {
+                cn.Open();
+                new NpgsqlCommand("DROP DATABASE IF EXISTS nfse_test", cn).ExecuteNonQuery();
+                new NpgsqlCommand("CREATE DATABASE nfse_test", cn).ExecuteNonQuery();
+            }
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "002_QUAVIREXNFSeBusiness/Database/schema.sql")))
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            Executa(File.ReadAllText(Path.Combine(dir, "002_QUAVIREXNFSeBusiness/Database/schema.sql")));
+            Executa(@"INSERT INTO Parametros (CNPJ, certificado, IMunicipal, QtdeRPSLoteSinc, QtdeRPSLoteAssinc,
+                        TempoFechaLote, TamanhoLote, DiretorioRecibo, DiretorioEntrada, DiretorioSaida, DiretorioImpressao,
+                        DiretorioNFSe, DiretorioXSD, NomeImpressora)
+                      VALUES (@p0, @p1, '12345678', 3, 50, 3600, 500, @p2, @p3, @p4, @p5, @p6, @p7, 'ImpressoraTeste')",
+                Empresa, NomeCertificado, PastaWin("recibo"), PastaWin("entrada"), PastaWin("saida"),
+                PastaWin("impressao"), PastaWin("nfse"), AppDomain.CurrentDomain.BaseDirectory.Replace('/', '\\'));
+        }
+
+        static void CriaCertificado()
+        {
+            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
+            bool existe = store.Certificates.Find(X509FindType.FindBySubjectName, NomeCertificado, false).Count > 0;
+            store.Close();
+            if (existe) return;
+            string dir = Raiz + "cert/";
+            Directory.CreateDirectory(dir);
+            Roda("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout " + dir + "k.pem -out " + dir + "c.pem -days 3650 -subj \"/CN=" + NomeCertificado + "\"");
+            Roda("openssl", "pkcs12 -export -legacy -inkey " + dir + "k.pem -in " + dir + "c.pem -out " + dir + "c.pfx -passout pass:1234");
+            Roda("openssl", "x509 -outform der -in " + dir + "c.pem -out " + dir + "c.cer");
+            Roda("certmgr", "-add -c My " + dir + "c.cer");
+            Roda("certmgr", "-importKey -c -p 1234 My " + dir + "c.pfx");
+        }
+
+        static void Roda(string programa, string argumentos)
+        {
+            var p = Process.Start(new ProcessStartInfo(programa, argumentos) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            p.StandardOutput.ReadToEnd(); p.StandardError.ReadToEnd();
+            p.WaitForExit();
+        }
+
+        /// <summary>
+        /// Empties the tables the jobs write and the folders, and starts the program again.
+        /// </summary>
+        public static void Limpa()
+        {
+            Executa("DELETE FROM NFSe; DELETE FROM RPS; DELETE FROM Lotes; DELETE FROM Logs");
+            Executa("UPDATE Parametros SET QtdeRPSLoteSinc = 3, QtdeRPSLoteAssinc = 50, TempoFechaLote = 3600, TamanhoLote = 500, sincPrioritario = false, ImpressaoAutomatica = false");
+            foreach (string nome in new[] { "entrada", "saida", "recibo", "impressao", "nfse" })
+            {
+                if (Directory.Exists(Pasta(nome))) Directory.Delete(Pasta(nome), true);
+                Directory.CreateDirectory(Pasta(nome));
+            }
+            if (Program.globalManager != null) Program.globalManager.connection.Close();
+            Program.Inicializa();
+        }
+    }
+
+    [CollectionDefinition("NFSe")]
+    public class ColecaoNFSe : ICollectionFixture<Ambiente> { }
+}
