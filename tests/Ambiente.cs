@@ -18,6 +18,7 @@ namespace QUAVIREX.NFSe.Tests
         public const string Empresa = "11222333000181";
         public const string NomeCertificado = "QUAVIREX NFSE TESTE";
         public const string Raiz = "/tmp/nfse-tests/";
+        public static readonly string Saida = Path.GetDirectoryName(typeof(Ambiente).Assembly.Location) + "/";
         public static string Pasta(string nome) { return Raiz + nome + "/"; }
         public static string PastaWin(string nome) { return ("/tmp/nfse-tests/" + nome + "/").Replace('/', '\\'); }
 
@@ -63,7 +64,7 @@ namespace QUAVIREX.NFSe.Tests
                 new NpgsqlCommand("DROP DATABASE IF EXISTS nfse_test", cn).ExecuteNonQuery();
                 new NpgsqlCommand("CREATE DATABASE nfse_test", cn).ExecuteNonQuery();
             }
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Saida;
             while (!File.Exists(Path.Combine(dir, "002_QUAVIREXNFSeBusiness/Database/schema.sql")))
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             Executa(File.ReadAllText(Path.Combine(dir, "002_QUAVIREXNFSeBusiness/Database/schema.sql")));
@@ -72,7 +73,7 @@ namespace QUAVIREX.NFSe.Tests
                         DiretorioNFSe, DiretorioXSD, NomeImpressora)
                       VALUES (@p0, @p1, '12345678', 3, 50, 3600, 500, @p2, @p3, @p4, @p5, @p6, @p7, 'ImpressoraTeste')",
                 Empresa, NomeCertificado, PastaWin("recibo"), PastaWin("entrada"), PastaWin("saida"),
-                PastaWin("impressao"), PastaWin("nfse"), AppDomain.CurrentDomain.BaseDirectory.Replace('/', '\\'));
+                PastaWin("impressao"), PastaWin("nfse"), Saida.Replace('/', '\\'));
         }
 
         static void CriaCertificado()
@@ -96,6 +97,19 @@ namespace QUAVIREX.NFSe.Tests
             var p = Process.Start(new ProcessStartInfo(programa, argumentos) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             p.StandardOutput.ReadToEnd(); p.StandardError.ReadToEnd();
             p.WaitForExit();
+        }
+
+        /// <summary>
+        /// Writes Dados/RPS.xml as an ERP drops it: RPS + number (15) + series (5) + ".xml" in the
+        /// input folder, or under the given name. Returns the file's path.
+        /// </summary>
+        public static string GravaRps(string numero, string serie, string nomeArquivo = null, string substituido = "")
+        {
+            string xml = File.ReadAllText(Saida + "Dados/RPS.xml")
+                .Replace("{NUMERO}", numero).Replace("{SERIE}", serie).Replace("{SUBSTITUIDO}", substituido);
+            string caminho = Pasta("entrada") + (nomeArquivo ?? "RPS" + numero.PadLeft(15, '0') + serie.PadLeft(5, '0') + ".xml");
+            File.WriteAllText(caminho, xml);
+            return caminho;
         }
 
         /// <summary>

@@ -77,7 +77,7 @@ namespace QUAVIREX.NFSe.Business
 
             try
             {
-                SignedXml signedXml = new SignedXml(doc);
+                SignedXml signedXml = new SignedXmlId(doc);
                 signedXml.SigningKey = chave;
                 signedXml.SignedInfo.CanonicalizationMethod = SignedXml.XmlDsigC14NTransformUrl;
                 signedXml.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA1Url;
@@ -104,6 +104,21 @@ namespace QUAVIREX.NFSe.Business
 
             xmlStringAssinado = doc.OuterXml;
             return (int)TipoCodigoSituacaoRPS.Validado;
+        }
+    }
+
+    /// <summary>
+    /// SignedXml que também acha o elemento de um Id que começa com dígito (o Id do lote é o CNPJ
+    /// seguido do número, o do pedido de cancelamento é "1"), que o SignedXml do Mono recusa.
+    /// </summary>
+    public class SignedXmlId : SignedXml
+    {
+        public SignedXmlId(XmlDocument doc) : base(doc) { }
+
+        public override XmlElement GetIdElement(XmlDocument document, string idValue)
+        {
+            XmlNodeList lista = document.SelectNodes("//*[@Id='" + idValue + "']");
+            return lista.Count == 1 ? (XmlElement)lista[0] : base.GetIdElement(document, idValue);
         }
     }
 }

@@ -24,8 +24,8 @@ namespace QUAVIREX.NFSe.Business
             // The file at _xml is opened here, outside the try block. An open failure is thrown
             // directly, without going through the close in the catch.
             XmlValidatingReader reader = new XmlValidatingReader(new XmlTextReader(new StreamReader(_xml)));
-            // Without a resolver, external references in the document are not fetched.
-            reader.XmlResolver = null;
+            // Mono's validating reader finds no schema at all without a resolver, so the default
+            // one stays.
 
 
             try
