@@ -113,7 +113,7 @@ namespace QUAVIREX.NFSe.Tests
         }
 
         /// <summary>
-        /// Empties the tables the jobs write and the folders, and starts the program again.
+        /// Empties the tables the jobs write and the folders; starts the program once, then reloads its Parametro.
         /// </summary>
         public static void Limpa()
         {
@@ -124,8 +124,8 @@ namespace QUAVIREX.NFSe.Tests
                 if (Directory.Exists(Pasta(nome))) Directory.Delete(Pasta(nome), true);
                 Directory.CreateDirectory(Pasta(nome));
             }
-            if (Program.globalManager != null) Program.globalManager.connection.Close();
-            Program.Inicializa();
+            if (Program.globalManager == null) Program.Inicializa();
+            else Program.oParam = (Parametro)ParametroDAL.Instance.Find(Empresa, Program.globalManager);
         }
     }
 

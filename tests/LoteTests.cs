@@ -1,0 +1,168 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using QUAVIREX.NFSe.Business;
+using QUAVIREX.NFSe.Visual;
+using Xunit;
+
+namespace QUAVIREX.NFSe.Tests
+{
+    /// <summary>
+    /// RPS files become signed batches: the monitor, MontaListaRPSXml, CriaEnvelope and DoOnLoop.
+    /// </summary>
+    [Collection("NFSe")]
+    public class LoteTests
+    {
+        public LoteTests() { Ambiente.Limpa(); }
+
+        static T Controle<T>(Form form, string nome)
+        {
+            return (T)form.GetType().GetField(nome, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        static RPS Rps(string numero, string serie)
+        {
+            RPSQry qry = new RPSQry();
+            qry.numeroRPS = numero; qry.serieRPS = serie; qry.empresa = Ambiente.Empresa;
+            ArrayList lista = RPSDAL.Instance.GetInstances(qry, Program.globalManager);
+            return lista.Count == 0 ? null : (RPS)lista[0];
+        }
+
+        static Lote Lote(int numero)
+        {
+            LoteQry qry = new LoteQry();
+            qry.empresa = Ambiente.Empresa;
+            ArrayList lista = LoteDAL.Instance.GetInstances(qry, Program.globalManager);
+            foreach (Lote lote in lista) if (lote.numeroLote == numero) return lote;
+            return null;
+        }
+
+        static FuncaoAutomacao Funcao()
+        {
+            FuncaoAutomacao funcao = new FuncaoAutomacao(Program.oParam, Program.globalManager);
+            funcao.MontaListaRPSXml();
+            return funcao;
+        }
+
+        [Fact]
+        public void MonitorListaOsArquivosEIniciarPararMudamOStatus()
+        {
+            Ambiente.GravaRps("1", "1");
+            Ambiente.GravaRps("2", "1", "RPS2.xml");
+            using (FrmMonitor monitor = new FrmMonitor())
+            {
+                monitor.Show();
+                ListBox lista = Controle<ListBox>(monitor, "listadeNotas");
+                DateTime fim = DateTime.Now.AddSeconds(5);
+                while (lista.Items.Count == 0 && DateTime.Now < fim) Application.DoEvents();
+                Assert.Equal(new object[] { "RPS00000000000000100001.xml" }, new ArrayList(lista.Items).ToArray());
+
+                ToolStripStatusLabel status = Controle<StatusStrip>(monitor, "StatusMonitor").Items[0] as ToolStripStatusLabel;
+                Controle<Button>(monitor, "btStart").PerformClick();
+                Assert.Equal("Serviço Iniciado", status.Text);
+                Assert.True(Controle<Timer>(monitor, "tmxMonitor").Enabled);
+                Controle<Button>(monitor, "btStop").PerformClick();
+                Assert.Equal("Serviço Parado", status.Text);
+                Assert.False(Controle<Timer>(monitor, "tmxMonitor").Enabled);
+            }
+        }
+
+        [Fact]
+        public void MontaListaRPSXmlNaoProcessaRPSNaFila()
+        {
+            Ambiente.GravaRps("3", "1");
+            Ambiente.GravaRps("4", "1");
+            RPS naFila = new RPS();
+            naFila.numeroRPS = "4"; naFila.serieRPS = "1"; naFila.empresa = Ambiente.Empresa; naFila.numeroLote = 1;
+            naFila.codigoSituacao = TipoCodigoSituacaoRPS.Enviado;
+            naFila.Save(Program.globalManager);
+
+            FuncaoAutomacao funcao = Funcao();
+            Assert.Equal(2, funcao.ListaDeNotasVisualizar.Count);
+            Assert.Equal(new object[] { "RPS00000000000000300001.xml" }, funcao.ListaDeNotasProcessar.ToArray());
+        }
+
+        [Fact]
+        public void CriaEnvelopeAssincronoAceitaOsBonsERecusaONomeQueNaoConfere()
+        {
+            Ambiente.GravaRps("10", "1");
+            Ambiente.GravaRps("11", "1");
+            Ambiente.GravaRps("99", "1", "RPS00000000000001200001.xml");
+            FuncaoAutomacao funcao = Funcao();
+            funcao.CriaEnvelope(3, TipoModoComunicacao.Assinc);
+
+            Lote lote = Lote(1);
+            Assert.Equal(TipoCodigoSituacaoLote.NaoEnviado, lote.codigoSituacao);
+            Assert.Contains("<QuantidadeRps>2</QuantidadeRps>", lote.xmlLote);
+            Assert.True(File.Exists(Ambiente.Pasta("saida") + "lote-1-ass.xml"));
+            Assert.Equal(string.Empty, NFSeUtils.ValidacaoXML(Ambiente.Pasta("saida") + "lote-1-ass.xml", Ambiente.Saida + "nfse.xsd"));
+
+            foreach (string numero in new[] { "10", "11" })
+            {
+                RPS rps = Rps(numero, "1");
+                Assert.Equal(TipoCodigoSituacaoRPS.Validado, rps.codigoSituacao);
+                Assert.Equal(1, rps.numeroLote);
+                Assert.Contains("Signature", rps.xmlRPS);
+                Assert.False(File.Exists(Ambiente.Pasta("entrada") + "RPS0000000000000" + numero + "00001.xml"));
+            }
+            Assert.Equal(TipoCodigoSituacaoRPS.NomeArquivoNaoConfere, Rps("12", "1").codigoSituacao);
+            Assert.True(File.Exists(Ambiente.Pasta("entrada") + "ERRO12_RPS00000000000001200001.xml"));
+        }
+
+        [Fact]
+        public void CriaEnvelopeSincronoGeraLoteGerarNfse()
+        {
+            Ambiente.GravaRps("20", "1");
+            Funcao().CriaEnvelope(1, TipoModoComunicacao.Sinc);
+
+            Lote lote = Lote(1);
+            Assert.Equal(TipoModoComunicacao.Sinc, lote.modoComunicacao);
+            Assert.StartsWith("<GerarNfseEnvio", lote.xmlLote.Substring(lote.xmlLote.IndexOf("<GerarNfseEnvio")));
+            Assert.Equal(TipoCodigoSituacaoRPS.Validado, Rps("20", "1").codigoSituacao);
+        }
+
+        [Fact]
+        public void RPSForaDoEsquemaVaiParaErro8()
+        {
+            string arquivo = Ambiente.GravaRps("30", "1");
+            File.WriteAllText(arquivo, File.ReadAllText(arquivo).Replace("<Tipo>1</Tipo>", "<Tipo>7</Tipo>"));
+            Funcao().CriaEnvelope(1, TipoModoComunicacao.Assinc);
+
+            RPS rps = Rps("30", "1");
+            Assert.Equal(TipoCodigoSituacaoRPS.XMLForaDaEspecificacao, rps.codigoSituacao);
+            Assert.NotEqual(string.Empty, rps.errosValidacaoXML);
+            Assert.True(File.Exists(Ambiente.Pasta("entrada") + "ERRO8_RPS00000000000003000001.xml"));
+            Assert.Equal(TipoCodigoSituacaoLote.Invalido, Lote(1).codigoSituacao);
+        }
+
+        [Fact]
+        public void LoteAcimaDoTamanhoDeixaORPSParaOProximo()
+        {
+            Ambiente.GravaRps("40", "1");
+            Ambiente.GravaRps("41", "1");
+            Program.oParam.tamMaximoLoteKB = 9;
+            Funcao().CriaEnvelope(2, TipoModoComunicacao.Assinc);
+
+            Assert.Contains("<QuantidadeRps>1</QuantidadeRps>", Lote(1).xmlLote);
+            string deixado = Rps("40", "1") == null ? "40" : "41";
+            Assert.Null(Rps(deixado, "1"));
+            Assert.Equal(new object[] { "RPS0000000000000" + deixado + "00001.xml" }, Funcao().ListaDeNotasProcessar.ToArray());
+        }
+
+        [Fact]
+        public void DoOnLoopFazOLoteQuandoAQuantidadeChega()
+        {
+            Program.oParam.qtdeRPSPorLotesAssinc = 2;
+            Program.oParam.tempoParaLote = 100000;
+            Ambiente.GravaRps("50", "1");
+            new FuncaoAutomacao(Program.oParam, Program.globalManager).DoOnLoop(false, "");
+            Assert.Null(Lote(1));
+
+            Ambiente.GravaRps("51", "1");
+            new FuncaoAutomacao(Program.oParam, Program.globalManager).DoOnLoop(false, "");
+            Assert.Contains("<QuantidadeRps>2</QuantidadeRps>", Lote(1).xmlLote);
+        }
+    }
+}
