@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -27,7 +28,15 @@ namespace QUAVIREX.NFSe.Tests
             CriaCertificado();
             CriaBanco();
             Limpa();
+            // Mono's settings provider reads the test runner's own .config, not this assembly's:
+            // the web service URLs are pointed at the local stand-in here.
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(NFSeUtils).Assembly
+                .GetType("QUAVIREX.NFSe.Business.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["QUAVIREX_NFSe_Business_br_gov_pbh_bhissdigital_NfseWSService"] = UrlServico;
+            settings["QUAVIREX_NFSe_Business_br_gov_pbh_bhisshomologa_NfseWSService"] = UrlServico;
         }
+
+        public const string UrlServico = "http://127.0.0.1:18089/bhiss-ws/nfse";
 
         static string Conexao(string banco)
         {
