@@ -70,6 +70,31 @@ namespace QUAVIREX.NFSe.Tests
         }
 
         [Fact]
+        public void FecharComOServicoRodandoPerguntaENaoMantemRodando()
+        {
+            using (FrmMonitor monitor = new FrmMonitor())
+            {
+                monitor.Show();
+                Controle<Button>(monitor, "btStart").PerformClick();
+                int perguntas = 0;
+                Timer responde = new Timer { Interval = 200 };
+                responde.Tick += (s, e) =>
+                {
+                    foreach (Form caixa in Application.OpenForms)
+                        if (caixa != monitor) { perguntas++; caixa.DialogResult = DialogResult.No; break; }
+                };
+                responde.Start();
+                monitor.Close();
+                responde.Stop();
+
+                Assert.Equal(2, perguntas);
+                Assert.True(monitor.Visible);
+                Assert.True(Controle<Timer>(monitor, "tmxMonitor").Enabled);
+                Controle<Button>(monitor, "btStop").PerformClick();
+            }
+        }
+
+        [Fact]
         public void MontaListaRPSXmlNaoProcessaRPSNaFila()
         {
             Ambiente.GravaRps("3", "1");
@@ -161,8 +186,10 @@ namespace QUAVIREX.NFSe.Tests
             Assert.Null(Lote(1));
 
             Ambiente.GravaRps("51", "1");
-            new FuncaoAutomacao(Program.oParam, Program.globalManager).DoOnLoop(false, "");
+            File.Delete(AppDomain.CurrentDomain.BaseDirectory + "lote-teste.log");
+            new FuncaoAutomacao(Program.oParam, Program.globalManager).DoOnLoop(true, "lote-teste.log");
             Assert.Contains("<QuantidadeRps>2</QuantidadeRps>", Lote(1).xmlLote);
+            Assert.Contains("depois - Envia assinc", File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "lote-teste.log"));
         }
     }
 }

@@ -90,7 +90,9 @@ namespace QUAVIREX.NFSe.Business
             string Printer = oParam.nomeImpressora;
 
             PrintDocument printDoc = new PrintDocument();
-            printDoc.PrinterSettings.PrinterName = Printer;
+            // Mono throws NullReferenceException for a name CUPS does not list, after keeping the
+            // name, so IsValid below still answers for it.
+            try { printDoc.PrinterSettings.PrinterName = Printer; } catch (NullReferenceException) { }
             // An unknown printer name is only logged; nothing is printed and no error is raised.
             if (!printDoc.PrinterSettings.IsValid)
             {
@@ -113,10 +115,11 @@ namespace QUAVIREX.NFSe.Business
             Export(report);
             m_currentPageIndex = 0;
             Print();
+            Dispose();
         }
 
         /// <summary>
-        /// Closes the page files left open by CreateStream; call it after Imprimir.
+        /// Closes the page files left open by CreateStream; Imprimir calls it once printed.
         /// </summary>
         public void Dispose()
         {
