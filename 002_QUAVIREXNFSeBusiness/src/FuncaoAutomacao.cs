@@ -1660,9 +1660,9 @@ namespace QUAVIREX.NFSe.Business
                 // Pesquisa todas as NFSe ja importadas.
                 NFSeQry oNFSeQry = new NFSeQry();
                 oNFSeQry.empresa = oParam.empresa;
-                oNFSeQry.codigoSituacao = ((int)TipoCodigoSituacaoNFSe.Recebida).ToString();
-                // Each pass queries the service once for every Recebida note with no
-                // substituidaPor. The number of calls grows with the number of such notes.
+                oNFSeQry.codigoSituacao = ((int)TipoCodigoSituacaoNFSe.Substituida).ToString();
+                // Each pass queries the service once for every Substituida note with no
+                // substituidaPor. A note drops out once its substituidaPor is recorded.
                 oNFSeQry.substituidaPor_Vazio = true;
 
                 ArrayList ListaDeNFSe = NFSeDAL.Instance.GetInstances(oNFSeQry, globalManager);
