@@ -21,7 +21,7 @@ namespace QUAVIREX.NFSe.Tests
         public const string Raiz = "/tmp/nfse-tests/";
         public static readonly string Saida = Path.GetDirectoryName(typeof(Ambiente).Assembly.Location) + "/";
         public static string Pasta(string nome) { return Raiz + nome + "/"; }
-        public static string PastaWin(string nome) { return ("/tmp/nfse-tests/" + nome + "/").Replace('/', '\\'); }
+        public static string PastaWin(string nome) { return Pasta(nome).Replace('/', '\\'); }
 
         public Ambiente()
         {
