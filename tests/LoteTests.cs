@@ -32,11 +32,7 @@ namespace QUAVIREX.NFSe.Tests
 
         static Lote Lote(int numero)
         {
-            LoteQry qry = new LoteQry();
-            qry.empresa = Ambiente.Empresa;
-            ArrayList lista = LoteDAL.Instance.GetInstances(qry, Program.globalManager);
-            foreach (Lote lote in lista) if (lote.numeroLote == numero) return lote;
-            return null;
+            return (Lote)LoteDAL.Instance.Find(numero + "|" + Program.oParam.empresa, Program.globalManager);
         }
 
         static FuncaoAutomacao Funcao()

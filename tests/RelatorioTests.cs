@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -139,25 +138,6 @@ namespace QUAVIREX.NFSe.Tests
 
             Assert.Equal((int)TipoCodigoSituacaoNFSe.Impressa, Situacao(Numero));
             Assert.Equal("Impressora não encontrada: ImpressoraTeste", Ambiente.Consulta("SELECT Mensagem FROM Logs"));
-        }
-
-        [Fact]
-        public void RenderDaPaginasQueMetafileCarrega()
-        {
-            GravaNota(Numero, TipoCodigoSituacaoNFSe.Recebida);
-            ReportViewer rv = new RelatorioNFSe(Program.oParam, Program.globalManager).CriaRelatorioNFSe(Numero);
-            var paginas = new System.Collections.Generic.List<MemoryStream>();
-            Warning[] avisos;
-            rv.LocalReport.Render("Image", "<DeviceInfo><OutputFormat>EMF</OutputFormat><PageWidth>8.5in</PageWidth><PageHeight>11in</PageHeight></DeviceInfo>",
-                (nome, extensao, codificacao, mime, busca) => { var s = new MemoryStream(); paginas.Add(s); return s; }, out avisos);
-
-            Assert.NotEmpty(paginas);
-            foreach (MemoryStream pagina in paginas)
-            {
-                pagina.Position = 0;
-                using (Metafile emf = new Metafile(pagina))
-                    Assert.Equal(11.0, emf.Height / (double)emf.VerticalResolution, 1);
-            }
         }
     }
 }

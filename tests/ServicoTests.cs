@@ -46,9 +46,7 @@ namespace QUAVIREX.NFSe.Tests
 
         static Lote Lote(int numero)
         {
-            LoteQry qry = new LoteQry();
-            qry.empresa = Ambiente.Empresa;
-            return LoteDAL.Instance.GetInstances(qry, Program.globalManager).Cast<Lote>().Single(l => l.numeroLote == numero);
+            return (Lote)LoteDAL.Instance.Find(numero + "|" + Program.oParam.empresa, Program.globalManager);
         }
 
         static RPS Rps(string numero, int lote)
@@ -253,7 +251,7 @@ namespace QUAVIREX.NFSe.Tests
         public void AbortarEnvioAbortaOLoteEOsRPS()
         {
             Lote lote = Envelope(TipoModoComunicacao.Assinc, "181", "182");
-            Funcao().AbortarEnvio(lote);
+            Funcao().AbortarEnvio((Lote)LoteDAL.Instance.Find(lote.numeroLote + "|" + Program.oParam.empresa, Program.globalManager));
 
             Assert.Equal(TipoCodigoSituacaoLote.Abortado, Lote(lote.numeroLote).codigoSituacao);
             Assert.Equal(TipoCodigoSituacaoRPS.Abortado, Rps("181", lote.numeroLote).codigoSituacao);

@@ -4,6 +4,14 @@
 CREATE OR REPLACE FUNCTION isnull(anyelement, anyelement) RETURNS anyelement
     AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
 
+-- LoteQry and LogQry compare integer keys with LIKE, which SQL Server converts and PostgreSQL refuses.
+CREATE OR REPLACE FUNCTION integerlike(integer, text) RETURNS boolean
+    AS 'SELECT $1::text LIKE $2' LANGUAGE sql IMMUTABLE;
+CREATE OPERATOR ~~ (LEFTARG = integer, RIGHTARG = text, FUNCTION = integerlike);
+CREATE OR REPLACE FUNCTION integerlike(integer, integer) RETURNS boolean
+    AS 'SELECT $1::text LIKE $2::text' LANGUAGE sql IMMUTABLE;
+CREATE OPERATOR ~~ (LEFTARG = integer, RIGHTARG = integer, FUNCTION = integerlike);
+
 CREATE TABLE Parametros (
     CNPJ                varchar(14) PRIMARY KEY,
     certificado         varchar(500),
