@@ -99,6 +99,13 @@ namespace QUAVIREX.NFSe.Tests
             string lote = Ambiente.Pasta("saida") + "lote-invalido.xml";
             File.WriteAllText(lote, "<EnviarLoteRpsEnvio xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><LoteRps Id=\"L1\"><NumeroLote>abc</NumeroLote></LoteRps></EnviarLoteRpsEnvio>");
             Assert.NotEqual(string.Empty, NFSeUtils.ValidacaoXML(lote, xsd));
+
+            // The same validator then finds a valid document valid.
+            string valido = Ambiente.Pasta("saida") + "lote-valido.xml";
+            File.WriteAllText(valido, "<ConsultarLoteRpsEnvio xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><Prestador><Cnpj>" + Ambiente.Empresa + "</Cnpj></Prestador><Protocolo>1</Protocolo></ConsultarLoteRpsEnvio>");
+            valXMLXSD validador = new valXMLXSD();
+            Assert.NotEqual(string.Empty, validador.validaXML(lote, xsd));
+            Assert.Equal(string.Empty, validador.validaXML(valido, xsd));
         }
     }
 }

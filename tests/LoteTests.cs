@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -87,6 +88,88 @@ namespace QUAVIREX.NFSe.Tests
                 Assert.True(monitor.Visible);
                 Assert.True(Controle<Timer>(monitor, "tmxMonitor").Enabled);
                 Controle<Button>(monitor, "btStop").PerformClick();
+            }
+        }
+
+        static void Evento(FrmMonitor monitor, string nome, EventArgs args = null)
+        {
+            typeof(FrmMonitor).GetMethod(nome, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(monitor, new object[] { monitor, args ?? EventArgs.Empty });
+        }
+
+        [Fact]
+        public void TickDoMonitorPulaOPassoDepoisDoPararESegueDepoisDeUmPassoQueFalha()
+        {
+            Program.oParam.qtdeRPSPorLotesAssinc = 1;
+            Program.oParam.tempoParaLote = 100000;
+            Ambiente.GravaRps("60", "1");
+            using (FrmMonitor monitor = new FrmMonitor())
+            {
+                monitor.Show();
+                // Parar dispatched by the tick's own DoEvents: no pass runs.
+                Controle<Button>(monitor, "btStart").PerformClick();
+                monitor.BeginInvoke((Action)(() => Controle<Button>(monitor, "btStop").PerformClick()));
+                Evento(monitor, "tmxMonitor_Tick");
+                Assert.Null(Lote(1));
+
+                // A pass that throws (the database is gone) does not block the next ones.
+                Controle<Button>(monitor, "btStart").PerformClick();
+                Program.globalManager.connection.Close();
+                try
+                {
+                    Assert.ThrowsAny<Exception>(() => Evento(monitor, "tmxMonitor_Tick"));
+                }
+                finally
+                {
+                    Program.globalManager.connection.Open();
+                }
+                Evento(monitor, "tmxMonitor_Tick");
+                Assert.NotNull(Lote(1));
+                Controle<Button>(monitor, "btStop").PerformClick();
+            }
+        }
+
+        /// <summary>
+        /// Runs a monitor tick whose pass shows a message box (a bad cancellation file); while the
+        /// box is open, acao runs, then every box is answered Yes.
+        /// </summary>
+        static void NoMeioDoPasso(FrmMonitor monitor, Action acao)
+        {
+            File.WriteAllText(Ambiente.Pasta("entrada") + "CancelaNFSe1.xml", "<x/>");
+            bool feito = false;
+            using (Timer responde = new Timer { Interval = 200 })
+            {
+                responde.Tick += delegate
+                {
+                    Form caixa = null;
+                    foreach (Form form in Application.OpenForms)
+                        if (form.GetType().DeclaringType == typeof(MessageBox)) caixa = form;
+                    if (caixa == null) return;
+                    if (!feito) { feito = true; monitor.BeginInvoke(acao); }
+                    else caixa.DialogResult = DialogResult.Yes;
+                };
+                responde.Start();
+                Evento(monitor, "tmxMonitor_Tick");
+            }
+            Assert.True(feito);
+        }
+
+        [Fact]
+        public void PararOuFecharDuranteOPassoParaSemTravar()
+        {
+            using (FrmMonitor monitor = new FrmMonitor())
+            {
+                monitor.Show();
+                Controle<Button>(monitor, "btStart").PerformClick();
+                NoMeioDoPasso(monitor, () => Evento(monitor, "btStop_Click"));
+                Assert.Equal("Serviço Parado", (Controle<StatusStrip>(monitor, "StatusMonitor").Items[0] as ToolStripStatusLabel).Text);
+                Assert.False(Controle<Timer>(monitor, "tmxMonitor").Enabled);
+
+                // The window closing (the modal box keeps Mono from sending it the close itself).
+                Controle<Button>(monitor, "btStart").PerformClick();
+                FormClosingEventArgs fechando = new FormClosingEventArgs(CloseReason.UserClosing, false);
+                NoMeioDoPasso(monitor, () => Evento(monitor, "FrmMonitor_FormClosing", fechando));
+                Assert.False(fechando.Cancel);
+                Assert.False(Controle<Timer>(monitor, "tmxMonitor").Enabled);
             }
         }
 
@@ -186,6 +269,17 @@ namespace QUAVIREX.NFSe.Tests
             new FuncaoAutomacao(Program.oParam, Program.globalManager).DoOnLoop(true, "lote-teste.log");
             Assert.Contains("<QuantidadeRps>2</QuantidadeRps>", Lote(1).xmlLote);
             Assert.Contains("depois - Envia assinc", File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "lote-teste.log"));
+
+            // A log file the process may not write is reported, not waited on.
+            Process.Start("chattr", "+i " + AppDomain.CurrentDomain.BaseDirectory + "lote-teste.log").WaitForExit();
+            try
+            {
+                Assert.Throws<UnauthorizedAccessException>(() => new FuncaoAutomacao(Program.oParam, Program.globalManager).DoOnLoop(true, "lote-teste.log"));
+            }
+            finally
+            {
+                Process.Start("chattr", "-i " + AppDomain.CurrentDomain.BaseDirectory + "lote-teste.log").WaitForExit();
+            }
         }
     }
 }

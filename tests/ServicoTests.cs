@@ -152,6 +152,20 @@ namespace QUAVIREX.NFSe.Tests
             Assert.Equal(TipoCodigoSituacaoLote.Finalizado, Lote(lote.numeroLote).codigoSituacao);
             Assert.Equal(TipoCodigoSituacaoNFSe.Recebida, NotaGuardada("131", lote.numeroLote).codigoSituacao);
             Assert.Equal(TipoCodigoSituacaoNFSe.Recebida, NotaGuardada("132", lote.numeroLote).codigoSituacao);
+            Assert.Equal(long.Parse(Nota("132").numeroNFSe) + 1, NFSeDAL.Instance.GetMax(new NFSeQry { empresa = Ambiente.Empresa }, Program.globalManager));
+
+            // Notes from a date on, with no final date, under a culture whose short dates differ.
+            System.Globalization.CultureInfo cultura = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                NFSeQry desdeHoje = new NFSeQry { empresa = Ambiente.Empresa, FilterByDate = true, dataInicial = DateTime.Today };
+                Assert.Equal(2, NFSeDAL.Instance.GetInstances(desdeHoje, Program.globalManager).Count);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = cultura;
+            }
 
             // The same RPS again, with a new one: the service issues nothing for that batch.
             Lote outro = Envelope(TipoModoComunicacao.Sinc, "131", "133");
@@ -194,10 +208,16 @@ namespace QUAVIREX.NFSe.Tests
             lote.codigoSituacao = TipoCodigoSituacaoLote.Pendente;
             lote.protocolo = "999";
             lote.Save(Program.globalManager);
+            // A pending batch of another company is not this company's to poll.
+            Lote outra = new Lote();
+            outra.numeroLote = lote.numeroLote; outra.empresa = "99888777000166"; outra.modoComunicacao = TipoModoComunicacao.Assinc;
+            outra.codigoSituacao = TipoCodigoSituacaoLote.Pendente; outra.protocolo = "999"; outra.xmlLote = lote.xmlLote;
+            outra.Save(Program.globalManager);
 
             Funcao().ProcessaLotesPendentes();
 
             Assert.Equal(TipoCodigoSituacaoLote.NaoEnviado, Lote(lote.numeroLote).codigoSituacao);
+            Assert.Equal(TipoCodigoSituacaoLote.Pendente, ((Lote)LoteDAL.Instance.Find(lote.numeroLote + "|99888777000166", Program.globalManager)).codigoSituacao);
         }
 
         [Fact]
@@ -234,7 +254,11 @@ namespace QUAVIREX.NFSe.Tests
         [Fact]
         public void AtualizaXMLNotasSubstituidasTrazASubstituidora()
         {
-            Funcao().EnviaEnvelope(Envelope(TipoModoComunicacao.Sinc, "171"));
+            Funcao().EnviaEnvelope(Envelope(TipoModoComunicacao.Sinc, "170", "171"));
+            // A note marked replaced that the service holds as not replaced (yet) is left as it is.
+            Business.NFSe naoSubstituida = Nota("170");
+            naoSubstituida.codigoSituacao = TipoCodigoSituacaoNFSe.Substituida;
+            naoSubstituida.Save(Program.globalManager);
             Ambiente.GravaRps("172", "1", null, "<RpsSubstituido><Numero>171</Numero><Serie>1</Serie><Tipo>1</Tipo></RpsSubstituido>");
             Funcao().EnviaEnvelope(Envelope(TipoModoComunicacao.Sinc));
             Assert.Equal(TipoCodigoSituacaoNFSe.Substituida, Nota("171").codigoSituacao);
@@ -244,6 +268,7 @@ namespace QUAVIREX.NFSe.Tests
             Business.NFSe antiga = Nota("171");
             Assert.Equal(Nota("172").numeroNFSe, antiga.substituidaPor);
             Assert.Contains("<NfseSubstituidora>" + antiga.substituidaPor + "</NfseSubstituidora>", antiga.xmlNFSe);
+            Assert.Equal(string.Empty, Nota("170").substituidaPor);
             Assert.Equal(0L, Ambiente.Consulta("SELECT count(*) FROM Logs"));
         }
 

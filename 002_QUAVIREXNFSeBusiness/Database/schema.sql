@@ -1,7 +1,7 @@
 -- QUAVIREX NFSe database (PostgreSQL): the tables and columns the DAL statements name.
 -- The Parametros row of each company is made by the installer (see README).
 
-CREATE OR REPLACE FUNCTION isnull(anyelement, anyelement) RETURNS anyelement
+CREATE OR REPLACE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible
     AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
 
 -- LoteQry and LogQry compare integer keys with LIKE, which SQL Server converts and PostgreSQL refuses.

@@ -494,11 +494,14 @@ namespace QUAVIREX.NFSe.Business
                             else
                             {
                                 // se não passou pelo teste de tamanho gera de para o RPS de acordo com o erro
-                                if (File.Exists(oParam.pastaEntrada + "ERRO" + Convert.ToInt64(codigoSituacao) + "_" + RPSStr))
+                                // A failed load of the signed copy has already renamed the original
+                                // to its ERRO name, and that file is then the only copy.
+                                if (File.Exists(oParam.pastaEntrada + RPSStr) && File.Exists(oParam.pastaEntrada + "ERRO" + Convert.ToInt64(codigoSituacao) + "_" + RPSStr))
                                 {
                                     File.Delete(oParam.pastaEntrada + "ERRO" + Convert.ToInt64(codigoSituacao) + "_" + RPSStr);
                                 }
-                                File.Move(oParam.pastaEntrada + RPSStr, oParam.pastaEntrada + "ERRO" + Convert.ToInt64(codigoSituacao) + "_" + RPSStr);
+                                if (File.Exists(oParam.pastaEntrada + RPSStr))
+                                    File.Move(oParam.pastaEntrada + RPSStr, oParam.pastaEntrada + "ERRO" + Convert.ToInt64(codigoSituacao) + "_" + RPSStr);
 
                                 if (codigoSituacao == TipoCodigoSituacaoRPS.XMLForaDaEspecificacao)
                                 {
@@ -574,7 +577,7 @@ namespace QUAVIREX.NFSe.Business
                                      // lote-N-ass.xml. EnviaEnvelope loads that exact file from
                                      // pastaSaida, so it has to stay on disk until the lote is
                                      // sent.
-                                     NFSeUtils.AssinaXML(certificado, oParam.pastaSaida + "lote-" + LoteRPS + ".xml", "LoteRps", ".xml", "-ass.xml",oParam.usaWService);                    
+                                     int codigoAssinatura = NFSeUtils.AssinaXML(certificado, oParam.pastaSaida + "lote-" + LoteRPS + ".xml", "LoteRps", ".xml", "-ass.xml",oParam.usaWService);                    
 
                     /*
                     *  Salva na tabela o lote consistido
@@ -585,9 +588,10 @@ namespace QUAVIREX.NFSe.Business
                     oLote.empresa = oParam.empresa;
                     oLote.modoComunicacao = Modo;
 
-                    // NaoEnviado makes the lote eligible for sending in DoOnLoop.
-                    oLote.codigoSituacao = TipoCodigoSituacaoLote.NaoEnviado;
-                    oLote.errosValidacaoXML = "";
+                    // NaoEnviado makes the lote eligible for sending in DoOnLoop. A lote whose
+                    // signing failed has no signed file to send and is Invalido.
+                    oLote.codigoSituacao = codigoAssinatura == 0 ? TipoCodigoSituacaoLote.NaoEnviado : TipoCodigoSituacaoLote.Invalido;
+                    oLote.errosValidacaoXML = codigoAssinatura == 0 ? "" : NFSeUtils.ObterDescricao((TipoCodigoSituacaoRPS)codigoAssinatura);
                     oLote.xmlRetorno = "";
                     oLote.protocolo = "";
 
@@ -596,6 +600,8 @@ namespace QUAVIREX.NFSe.Business
                         XMLDoc.Load(oParam.pastaSaida + "lote-" + LoteRPS + "-ass.xml");
        
                     }
+                    else
+                        XMLDoc.RemoveAll();
                     // Only the unsigned copy is deleted; the signed file is kept for sending.
                     File.Delete(oParam.pastaSaida + "lote-" + LoteRPS + ".xml");
 
@@ -674,7 +680,8 @@ namespace QUAVIREX.NFSe.Business
             try
             {
                 // Signing writes "ass-"+LoteStr. Schema validation is then run on the file named
-                // LoteStr, and any message it returns marks the batch XMLForaDaEspecificacao.
+                // LoteStr, and any message it returns other than "NotFound" marks the batch
+                // XMLForaDaEspecificacao.
                 CodigoDoResultado = NFSeUtils.AssinaXML(oParam.certificado, oParam.pastaSaida + LoteStr, "LoteRps", "lote-", "ass-lote-",oParam.usaWService);
 
                 if (CodigoDoResultado == (int)TipoCodigoSituacaoRPS.Validado)
@@ -682,7 +689,7 @@ namespace QUAVIREX.NFSe.Business
                     string sRetVal = "";
                     sRetVal= NFSeUtils.ValidacaoXML(oParam.pastaSaida + LoteStr, oParam.pastaXSD + NomeArquivoXSD);
 
-                    if (sRetVal != String.Empty)
+                    if (sRetVal != String.Empty && sRetVal != "NotFound")
                     {
                         CodigoDoResultado = (int)TipoCodigoSituacaoRPS.XMLForaDaEspecificacao;
                         DescricaoErros = sRetVal;
@@ -1310,8 +1317,8 @@ namespace QUAVIREX.NFSe.Business
         {
             LoteQry oLoteQry = new LoteQry();
             
-            // This query sets no empresa, so lotes of every empresa in Pendente situation are
-            // polled.
+            // Only this empresa's lotes in Pendente situation are polled.
+            oLoteQry.empresa = oParam.empresa;
             oLoteQry.codigoSituacao = ((int)TipoCodigoSituacaoLote.Pendente).ToString();
 
             ArrayList ListaDeLotes = LoteDAL.Instance.GetInstances(oLoteQry, globalManager);
@@ -1680,11 +1687,13 @@ namespace QUAVIREX.NFSe.Business
                     ConsultarNfseResposta oConsultaResposta =
                         NFSeServicos.ConsultarNfse(oConsultaRequest, oParam.modoOperacao, oParam);
 
-                    // Any reply that is not an error list is read as a note list whose CompNfse
-                    // carries NfseSubstituicao.
+                    // Any reply that is not an error list is read as a note list. A note whose
+                    // CompNfse carries no NfseSubstituicao yet is left for a later pass.
                     if (oConsultaResposta.Item.GetType() != typeof(ListaMensagemRetorno))
                     {
                         oCompNFSe = ((ConsultarNfseRespostaListaNfse)oConsultaResposta.Item).CompNfse;
+                        if (oCompNFSe.NfseSubstituicao == null)
+                            continue;
                         oNFSe.xmlNFSe = NFSeServicos.GetXML(oCompNFSe);
                         oNFSe.substituidaPor = oCompNFSe.NfseSubstituicao.SubstituicaoNfse.NfseSubstituidora;
                         oNFSe.Save(this.globalManager);

@@ -128,15 +128,15 @@ namespace QUAVIREX.NFSe.Business
 
             if (FilterByDate)
             {
-                // An unassigned DateTime is 0001-01-01; the bound is skipped when its short date
-                // text equals this literal.
-                if (dataHoraInicial.ToShortDateString() != "01/01/0001")
+                // An unassigned DateTime is 0001-01-01 (DateTime.MinValue); the bound is skipped
+                // then.
+                if (dataHoraInicial != DateTime.MinValue)
                     QUAVIREX.Lince.DALObject.CreateParameter(cmd, "@DataHoraInicial", DbType.DateTime, dataHoraInicial);
 
                 // Stretches the end bound to the last millisecond of its day: midnight of day D
                 // becomes D 23:59:59.999. A value with a time part carries into the next day, e.g.
                 // D 12:00 gives D+1 11:59:59.999.
-                if (dataHoraFinal.ToShortDateString() != "01/01/0001")
+                if (dataHoraFinal != DateTime.MinValue)
                     QUAVIREX.Lince.DALObject.CreateParameter(cmd, "@DataHoraFinal", DbType.DateTime, dataHoraFinal.AddHours(23).AddMinutes(59).AddSeconds(59).AddMilliseconds(999));
             }
         }
@@ -154,10 +154,10 @@ namespace QUAVIREX.NFSe.Business
 
             if (FilterByDate)
             {
-                if (dataHoraInicial.ToShortDateString() != "01/01/0001")
+                if (dataHoraInicial != DateTime.MinValue)
                     handler.handleSQLAppendWhere(prefix + "DataHora >= @DataHoraInicial");
 
-                if (dataHoraFinal.ToShortDateString() != "01/01/0001")
+                if (dataHoraFinal != DateTime.MinValue)
                     handler.handleSQLAppendWhere(prefix + "DataHora <= @DataHoraFinal");
             }
         }

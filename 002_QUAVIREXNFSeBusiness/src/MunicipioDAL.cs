@@ -133,7 +133,14 @@ namespace QUAVIREX.NFSe.Business
             // uncommitted writes.
             if (clientEnvironment.transaction != null)
                 cmd.Transaction = clientEnvironment.transaction;
-            return (int)cmd.ExecuteScalar() + 1;
+            try
+            {
+                return (int)cmd.ExecuteScalar() + 1;
+            }
+            finally
+            {
+                cmd.Dispose();
+            }
         }
 
     }

@@ -178,10 +178,10 @@ namespace QUAVIREX.NFSe.Business
         protected string GetMaxSelect()
         {
             // isnull turns "no rows" into 0, so GetMax returns 1 for an empty or fully filtered
-            // table.
+            // table. The text column is compared as a number.
             return @"SELECT 
-                    isnull (max(NumeroNFSe),0) as NumeroNFSe
-                    FROM NFSe
+                    isnull (max(cast(NumeroNFSe as bigint)),0) as NumeroNFSe
+                    FROM NFSe AS n
                     --<where auto>--";
         }
 
@@ -189,7 +189,7 @@ namespace QUAVIREX.NFSe.Business
         /// Returns the highest NumeroNFSe matching the query filters plus one. A highest of 41
         /// gives 42. Filters such as empresa narrow the maximum to that subset.
         /// </summary>
-        public int GetMax(QueryObject queryobject, ClientEnvironment clientEnvironment)
+        public long GetMax(QueryObject queryobject, ClientEnvironment clientEnvironment)
         {
 
             IDbCommand command = clientEnvironment.connection.CreateCommand();
@@ -208,7 +208,14 @@ namespace QUAVIREX.NFSe.Business
             // Joining the current transaction lets the maximum see rows already inserted in it.
             if (clientEnvironment.transaction != null) ((IDbCommand)command).Transaction = clientEnvironment.transaction;
 
-            return (int)command.ExecuteScalar() + 1;
+            try
+            {
+                return (long)command.ExecuteScalar() + 1;
+            }
+            finally
+            {
+                command.Dispose();
+            }
             
         }
 

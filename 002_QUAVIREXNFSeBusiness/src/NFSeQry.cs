@@ -134,9 +134,9 @@ namespace QUAVIREX.NFSe.Business
             if (!String.IsNullOrEmpty(this.substituidaPor)) DALObject.CreateParameter(cmd, "@SubstituidaPor", DbType.String, this.substituidaPor);
             if (FilterByDate)
             {
-                if (this.dataInicial.ToShortDateString() != "01/01/0001") // foi passada inicial
+                if (this.dataInicial != DateTime.MinValue) // foi passada inicial
                     DALObject.CreateParameter(cmd, "@DataInicial", DbType.DateTime, this.dataInicial);
-                if (this.dataFinal.ToShortDateString() != "01/01/0001") // foi passada final
+                if (this.dataFinal != DateTime.MinValue) // foi passada final
                     DALObject.CreateParameter(cmd, "@DataFinal", DbType.DateTime, this.dataFinal.AddHours(23).AddMinutes(59).AddSeconds(59).AddMilliseconds(999));
             }
             if (!String.IsNullOrEmpty(this.numeroRPS)) DALObject.CreateParameter(cmd, "@NumeroRPS", DbType.String, this.numeroRPS);
@@ -163,9 +163,9 @@ namespace QUAVIREX.NFSe.Business
 
             if (FilterByDate)
             {
-                if (this.dataInicial.ToShortDateString() != "01/01/0001") // foi passada inicial
+                if (this.dataInicial != DateTime.MinValue) // foi passada inicial
                     handler.handleSQLAppendWhere(prefix + "n.DataSituacao >= @DataInicial");
-                if (this.dataFinal.ToShortDateString() != "01/01/0001") // foi passada final
+                if (this.dataFinal != DateTime.MinValue) // foi passada final
                     handler.handleSQLAppendWhere(prefix + "n.DataSituacao <= @DataFinal");
                 // Ordering is added only in date mode. Other lookups keep the --<orderby>-- marker
                 // empty.

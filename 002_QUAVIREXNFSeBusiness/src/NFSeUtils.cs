@@ -45,8 +45,8 @@ namespace QUAVIREX.NFSe.Business
             ServiceControllerStatus status = 0;
             try
             {
-                ServiceController sc = new ServiceController(nomeServico, nomeServidor);
-                status = sc.Status;
+                using (ServiceController sc = new ServiceController(nomeServico, nomeServidor))
+                    status = sc.Status;
             }
             catch (Exception e)
             {
@@ -246,7 +246,8 @@ namespace QUAVIREX.NFSe.Business
 
 
         /// <summary>
-        /// Any failure to open for writing counts as "open", including a lack of access.
+        /// An I/O failure to open for writing counts as "open"; a lack of access is not, so the
+        /// open that follows reports it instead of waiting forever.
         /// File.OpenWrite creates a missing file, so this check also leaves an empty file for the
         /// open that follows.
         /// </summary>
@@ -258,7 +259,7 @@ namespace QUAVIREX.NFSe.Business
                 FileStream f = File.OpenWrite(filePath);
                 f.Close();
             }
-            catch
+            catch (IOException)
             {
                 fileOpen = true;
             }

@@ -214,7 +214,14 @@ namespace QUAVIREX.NFSe.Business
 
             // ExecuteScalar result is cast straight to Int32, so a NULL or non-integer result
             // throws instead of yielding a next value.
-            return (Int32)cmd.ExecuteScalar() + 1;
+            try
+            {
+                return (Int32)cmd.ExecuteScalar() + 1;
+            }
+            finally
+            {
+                cmd.Dispose();
+            }
         }
     }
 }

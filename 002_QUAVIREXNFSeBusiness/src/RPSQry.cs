@@ -127,12 +127,11 @@ namespace QUAVIREX.NFSe.Business
 
             if ( FilterByDate )
             {
-                // A DateTime left at its default prints as 01/01/0001 and is treated as "no
-                // limit"; this comparison relies on the short date format of the current culture.
-                if (dataInicial.ToShortDateString() != "01/01/0001") DALObject.CreateParameter(cmd, "@DataInicial", DbType.DateTime, dataInicial);
+                // A DateTime left at its default (DateTime.MinValue) is treated as "no limit".
+                if (dataInicial != DateTime.MinValue) DALObject.CreateParameter(cmd, "@DataInicial", DbType.DateTime, dataInicial);
                 // Extends the end date to 23:59:59.999 so the whole final day is included, e.g.
                 // 05/03 becomes 05/03 23:59:59.999 when the time part is midnight.
-                if (dataFinal.ToShortDateString() != "01/01/0001") DALObject.CreateParameter(cmd, "@DataFinal", DbType.DateTime, dataFinal.AddHours(23).AddMinutes(59).AddSeconds(59).AddMilliseconds(999));
+                if (dataFinal != DateTime.MinValue) DALObject.CreateParameter(cmd, "@DataFinal", DbType.DateTime, dataFinal.AddHours(23).AddMinutes(59).AddSeconds(59).AddMilliseconds(999));
             }
             if ( RPSNaFila )
             {
@@ -169,15 +168,15 @@ namespace QUAVIREX.NFSe.Business
             
             if (FilterByDate)
             {
-                if (dataInicial.ToShortDateString() != "01/01/0001") handler.handleSQLAppendWhere(prefix + "DataSituacao >= @DataInicial");
-                if (dataFinal.ToShortDateString() != "01/01/0001") handler.handleSQLAppendWhere(prefix + "DataSituacao <= @DataFinal");
+                if (dataInicial != DateTime.MinValue) handler.handleSQLAppendWhere(prefix + "DataSituacao >= @DataInicial");
+                if (dataFinal != DateTime.MinValue) handler.handleSQLAppendWhere(prefix + "DataSituacao <= @DataFinal");
                 handler.handleSQLAppendOrderBy("order by DataSituacao");
             }
             if (RPSNaFila)
             {
                 // The OR pair is wrapped in parentheses so it combines with the other conditions
                 // as a single AND term.
-                handler.handleSQLAppendWhere("(" + prefix + "CodigoSituacao = @ValidacaoOk OR "+prefix+" CodigoSituacao = @Enviado)");
+                handler.handleSQLAppendWhere("(" + prefix + "CodigoSituacao = @ValidacaoOK OR "+prefix+" CodigoSituacao = @Enviado)");
             }
         }
     

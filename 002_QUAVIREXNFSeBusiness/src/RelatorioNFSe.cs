@@ -77,6 +77,7 @@ namespace QUAVIREX.NFSe.Business
         {
             Metafile pageImage = new Metafile(m_streams[m_currentPageIndex]);
             ev.Graphics.DrawImage(pageImage, ev.PageBounds);
+            pageImage.Dispose();
 
             m_currentPageIndex++;
             ev.HasMorePages = (m_currentPageIndex < m_streams.Count);

@@ -24,6 +24,7 @@ namespace QUAVIREX.NFSe.Business
             // The file at _xml is opened here, outside the try block. An open failure is thrown
             // directly, without going through the close in the catch.
             XmlValidatingReader reader = new XmlValidatingReader(new XmlTextReader(new StreamReader(_xml)));
+            Resultado = null;
             // Mono's validating reader finds no schema at all without a resolver, so the default
             // one stays.
 
@@ -46,8 +47,8 @@ namespace QUAVIREX.NFSe.Business
                 }
 
                 reader.Close();
-                // An empty string means no validation errors. Resultado is never reset, so reusing
-                // an instance carries over earlier errors.
+                // An empty string means no validation errors. Resultado is reset at each call, so
+                // it holds only this document's errors.
                 if (Resultado == null) return "";
                 return Resultado;
             }

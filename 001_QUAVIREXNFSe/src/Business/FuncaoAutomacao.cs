@@ -339,10 +339,13 @@ namespace QUAVIREX.NFSe.Business
 							}
 							else
 							{
-								if (File.Exists(Program.oParam.pastaEntrada + "ERRO" + ((int)codigoSituacaoRPS) + "_" + RPSStr))
+								// A failed load of the signed copy has already renamed the original to
+								// its ERRO name, and that file is then the only copy.
+								if (File.Exists(Program.oParam.pastaEntrada + RPSStr) && File.Exists(Program.oParam.pastaEntrada + "ERRO" + ((int)codigoSituacaoRPS) + "_" + RPSStr))
 									File.Delete(Program.oParam.pastaEntrada + "ERRO" + ((int)codigoSituacaoRPS) + "_" + RPSStr);
 
-								File.Move(Program.oParam.pastaEntrada + RPSStr, Program.oParam.pastaEntrada + "ERRO" + ((int)codigoSituacaoRPS) + "_" + RPSStr);
+								if (File.Exists(Program.oParam.pastaEntrada + RPSStr))
+									File.Move(Program.oParam.pastaEntrada + RPSStr, Program.oParam.pastaEntrada + "ERRO" + ((int)codigoSituacaoRPS) + "_" + RPSStr);
 
 								if (codigoSituacaoRPS == TipoCodigoSituacaoRPS.XMLForaDaEspecificacao)
 								{
@@ -413,14 +416,15 @@ namespace QUAVIREX.NFSe.Business
 
 					// Replacing ".xml" with "-ass.xml" yields lote-N-ass.xml. EnviaEnvelope loads
 					// the batch to send from that name.
-					NFSeUtils.AssinaXML(Program.oParam.certificado, Program.oParam.pastaSaida + lote, "LoteRps", ".xml", "-ass.xml");
+					int codigoAssinatura = NFSeUtils.AssinaXML(Program.oParam.certificado, Program.oParam.pastaSaida + lote, "LoteRps", ".xml", "-ass.xml");
 
 					Lote tbLote = new Lote();
 					tbLote.numeroLote = numeroLote;
 					tbLote.empresa = Program.oParam.empresa;
 					tbLote.modoComunicacao = Modo;
-					tbLote.codigoSituacao = TipoCodigoSituacaoLote.NaoEnviado;
-					tbLote.errosValidacaoXML = "";
+					// A batch whose signing failed has no signed file to send.
+					tbLote.codigoSituacao = codigoAssinatura == 0 ? TipoCodigoSituacaoLote.NaoEnviado : TipoCodigoSituacaoLote.Invalido;
+					tbLote.errosValidacaoXML = codigoAssinatura == 0 ? "" : "Erro " + codigoAssinatura + " ao assinar o lote";
 					tbLote.xmlRetorno = "";
 					tbLote.protocolo = "";
 
@@ -428,6 +432,8 @@ namespace QUAVIREX.NFSe.Business
 					{
 						documentoXML.Load(Program.oParam.pastaSaida + "lote-" + numeroLote + "-ass.xml");
 					}	
+					else
+						documentoXML.RemoveAll();
 
 					// Only the unsigned batch file is deleted. The signed one must remain on disk
 					// for EnviaEnvelope.

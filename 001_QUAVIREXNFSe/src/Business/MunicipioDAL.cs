@@ -144,7 +144,14 @@ namespace QUAVIREX.NFSe.Business
 
             // ExecuteScalar must return a non-null Int32 for the unboxing cast; the result is the
             // next number, max plus one.
-            return ((int)cmd.ExecuteScalar()) + 1;
+            try
+            {
+                return ((int)cmd.ExecuteScalar()) + 1;
+            }
+            finally
+            {
+                cmd.Dispose();
+            }
         }
 
         #endregion

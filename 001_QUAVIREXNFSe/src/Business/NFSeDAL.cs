@@ -176,12 +176,12 @@ namespace QUAVIREX.NFSe.Business
         protected string GetMaxSelect()
         {
             return @"SELECT 
-                    isnull (max(NumeroNFSe),0) as NumeroNFSe
-                    FROM NFSe
+                    isnull (max(cast(NumeroNFSe as bigint)),0) as NumeroNFSe
+                    FROM NFSe AS n
                     --<where auto>--";
         }
 
-        public int GetMax(QueryObject queryobject, ClientEnvironment clientEnvironment)
+        public long GetMax(QueryObject queryobject, ClientEnvironment clientEnvironment)
         {
             IDbCommand cmd = clientEnvironment.connection.CreateCommand();
 
@@ -196,9 +196,16 @@ namespace QUAVIREX.NFSe.Business
             if (clientEnvironment.transaction != null)
                 cmd.Transaction = clientEnvironment.transaction;
 
-            // The unboxing cast requires the scalar to be Int32; a text maximum coming back from
-            // the string column makes it throw InvalidCastException.
-            return ((int)cmd.ExecuteScalar()) + 1;
+            // The string column is cast to bigint in the statement, so the maximum is numeric and
+            // the scalar unboxes as Int64.
+            try
+            {
+                return ((long)cmd.ExecuteScalar()) + 1;
+            }
+            finally
+            {
+                cmd.Dispose();
+            }
         }
 
         #endregion

@@ -76,6 +76,7 @@ namespace QUAVIREX.NFSe.Business
             // here.
             Metafile pageImage = new Metafile(m_streams[m_currentPageIndex]);
             ev.Graphics.DrawImage(pageImage, ev.PageBounds);
+            pageImage.Dispose();
             m_currentPageIndex++;
             // The printer keeps raising PrintPage until this is false, so exactly one page is
             // printed per rendered stream.

@@ -13,7 +13,8 @@ namespace QUAVIREX.NFSe.Visual
         /// <summary>
         /// This flag is true while DoOnLoop runs. Application.DoEvents in the tick handler can
         /// dispatch another Tick before the first one returns, and this flag stops a nested run.
-        /// Stop and close also wait on it.
+        /// A stop or close that arrives during a run only logs it: the run below finishes its pass
+        /// and no new one starts.
         /// </summary>
         private bool inExecution = false;
         FuncaoAutomacao oFuncao;
@@ -71,14 +72,16 @@ namespace QUAVIREX.NFSe.Visual
             {
                 try
                 {
-                    ServiceController controller = new ServiceController(Program.nomeServico, Program.nomeServidor);
-                    // The service is started only from Stopped. Pending states are just shown.
-                    // WaitForStatus has no timeout, so the UI blocks until the service reaches
-                    // Running.
-                    if (controller.Status == ServiceControllerStatus.Stopped)
+                    using (ServiceController controller = new ServiceController(Program.nomeServico, Program.nomeServidor))
                     {
-                        controller.Start();
-                        controller.WaitForStatus(ServiceControllerStatus.Running);
+                        // The service is started only from Stopped. Pending states are just shown.
+                        // WaitForStatus has no timeout, so the UI blocks until the service reaches
+                        // Running.
+                        if (controller.Status == ServiceControllerStatus.Stopped)
+                        {
+                            controller.Start();
+                            controller.WaitForStatus(ServiceControllerStatus.Running);
+                        }
                     }
                     this.SetForm();
                 }
@@ -106,13 +109,15 @@ namespace QUAVIREX.NFSe.Visual
             {
                 try
                 {
-                    ServiceController controller = new ServiceController(Program.nomeServico, Program.nomeServidor);
-                    // A stop is requested only when the service accepts one. Otherwise the form
-                    // just refreshes.
-                    if (controller.CanStop)
+                    using (ServiceController controller = new ServiceController(Program.nomeServico, Program.nomeServidor))
                     {
-                        controller.Stop();
-                        controller.WaitForStatus(ServiceControllerStatus.Stopped);
+                        // A stop is requested only when the service accepts one. Otherwise the form
+                        // just refreshes.
+                        if (controller.CanStop)
+                        {
+                            controller.Stop();
+                            controller.WaitForStatus(ServiceControllerStatus.Stopped);
+                        }
                     }
                     this.SetForm();
                 }
@@ -123,7 +128,7 @@ namespace QUAVIREX.NFSe.Visual
             }
             else
             {
-                while (this.inExecution == true)
+                if (this.inExecution == true)
                 {
                     NFSeUtils.AddToFile("Não foi possivel parar a automação.", Program.canLog, Program.LogFileName);
                 }
@@ -156,7 +161,7 @@ namespace QUAVIREX.NFSe.Visual
                         "Monitor", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         e.Cancel = false;
-                        while (this.inExecution == true)
+                        if (this.inExecution == true)
                         {
                             NFSeUtils.AddToFile("Não foi possivel parar a automação.", Program.canLog, Program.LogFileName);
                         }
@@ -196,12 +201,19 @@ namespace QUAVIREX.NFSe.Visual
         {
             NFSeUtils.AddToFile("Elapsed", Program.canLog, Program.LogFileName);
             Application.DoEvents();
-            if (this.inExecution == false)
+            // A stop dispatched by DoEvents above has already set oFuncao to null.
+            if (this.inExecution == false && this.oFuncao != null)
             {
                 NFSeUtils.AddToFile("Before - doonloop", Program.canLog, Program.LogFileName);
                 this.inExecution = true;
-                oFuncao.DoOnLoop(Program.canLog, Program.LogFileName);
-                this.inExecution = false;
+                try
+                {
+                    oFuncao.DoOnLoop(Program.canLog, Program.LogFileName);
+                }
+                finally
+                {
+                    this.inExecution = false;
+                }
                 NFSeUtils.AddToFile("After - doonloop", Program.canLog, Program.LogFileName);
             }
         }
