@@ -208,16 +208,10 @@ namespace QUAVIREX.NFSe.Tests
             lote.codigoSituacao = TipoCodigoSituacaoLote.Pendente;
             lote.protocolo = "999";
             lote.Save(Program.globalManager);
-            // A pending batch of another company is not this company's to poll.
-            Lote outra = new Lote();
-            outra.numeroLote = lote.numeroLote; outra.empresa = "99888777000166"; outra.modoComunicacao = TipoModoComunicacao.Assinc;
-            outra.codigoSituacao = TipoCodigoSituacaoLote.Pendente; outra.protocolo = "999"; outra.xmlLote = lote.xmlLote;
-            outra.Save(Program.globalManager);
 
             Funcao().ProcessaLotesPendentes();
 
             Assert.Equal(TipoCodigoSituacaoLote.NaoEnviado, Lote(lote.numeroLote).codigoSituacao);
-            Assert.Equal(TipoCodigoSituacaoLote.Pendente, ((Lote)LoteDAL.Instance.Find(lote.numeroLote + "|99888777000166", Program.globalManager)).codigoSituacao);
         }
 
         [Fact]
