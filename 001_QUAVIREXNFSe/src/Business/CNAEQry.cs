@@ -67,8 +67,8 @@ namespace QUAVIREX.NFSe.Business
         public override void SetKey(BusinessObject businessObject)
         {
             // Throws InvalidCastException for anything other than a CNAE.
-            CNAE util = (CNAE)businessObject;
-			codigoCNAE = util.codigoCNAE;
+            CNAE cnae = (CNAE)businessObject;
+			codigoCNAE = cnae.codigoCNAE;
         }
 
         public override void SetKey(string keyString)

@@ -82,10 +82,10 @@ namespace QUAVIREX.NFSe.Business
 
         public override void SetKey(BusinessObject businessObject)
         {
-            Municipio conciliacao = (Municipio)businessObject;
+            Municipio municipio = (Municipio)businessObject;
 
             // Filters on the code alone, matching Municipio.GetKeyString.
-            codigoMunicipio = conciliacao.codigoMunicipio.ToString();
+            codigoMunicipio = municipio.codigoMunicipio.ToString();
         }
 
         public override void SetKey(string keyString)
