@@ -188,11 +188,11 @@ namespace QUAVIREX.NFSe.Business
                 this.AtualizaXMLNotasSubstituidas();
                 NFSeUtils.AddToFile("Atualiza Nota", canLog, FileName);
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                this.GravaLog(v.Message);
+                this.GravaLog(ex.Message);
 
-                NFSeUtils.AddToFile(v.Message, canLog, FileName);
+                NFSeUtils.AddToFile(ex.Message, canLog, FileName);
             }
         }
 
@@ -623,9 +623,9 @@ namespace QUAVIREX.NFSe.Business
                 }
                 
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                this.GravaLog(v.Message);
+                this.GravaLog(ex.Message);
             }
         }
 
@@ -654,12 +654,12 @@ namespace QUAVIREX.NFSe.Business
                     File.Move(this.oParam.pastaEntrada + RPSStr, this.oParam.pastaEntrada + "ERRO" + Convert.ToInt64(codigoSituacao) + "_" + RPSStr);
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
                 // On an exception, any partial signed copy is removed and the original is moved to
                 // ERRO9_, replacing an older file with that name.
                 codigoSituacao = TipoCodigoSituacaoRPS.ExcecaoAssinatura;
-                DescricaoErro = "Exceção - " + v.Message;
+                DescricaoErro = "Exceção - " + ex.Message;
                 if (File.Exists(oParam.pastaEntrada + "ERRO9_" + RPSStr))
                     File.Delete(oParam.pastaEntrada + "ERRO9_" + RPSStr);
                 if (File.Exists(oParam.pastaEntrada + "ass" + RPSStr))
@@ -700,10 +700,10 @@ namespace QUAVIREX.NFSe.Business
                     }
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
                 CodigoDoResultado = 9;
-                DescricaoErros = "Exceção - " + v.Message;
+                DescricaoErros = "Exceção - " + ex.Message;
             }
         }
 
@@ -862,11 +862,11 @@ namespace QUAVIREX.NFSe.Business
                                     arquivoTxt = File.CreateText(oParam.pastaEntrada + "rRPS" + oRps.numeroRPS.PadLeft(15, '0') + oRps.serieRPS.PadLeft(5, '0') + ".txt");
                                     arquivoTxt.Write(oNota.Nfse.InfNfse.Numero);
                                 }
-                                catch (Exception v)
+                                catch (Exception ex)
                                 {
                                     // A failure here stops the remaining RPS of the lote. RPS
                                     // already saved keep their new situation.
-                                    throw new Exception("Não foi possível criar arquivo de retorno da NFSe gerada : " + v.Message);
+                                    throw new Exception("Não foi possível criar arquivo de retorno da NFSe gerada : " + ex.Message);
                                 }
                                 finally
                                 {
@@ -1115,9 +1115,9 @@ namespace QUAVIREX.NFSe.Business
                                 arquivoTxt = File.CreateText(oParam.pastaEntrada + "rRPS" + oRps.numeroRPS.PadLeft(15, '0') + oRps.serieRPS.PadLeft(5, '0') + ".txt");
                                 arquivoTxt.Write(oNota.Nfse.InfNfse.Numero);
                             }
-                            catch (Exception v)
+                            catch (Exception ex)
                             {
-                                throw new Exception("Não foi possível criar arquivo de retorno da NFSe gerada : " + v.Message);
+                                throw new Exception("Não foi possível criar arquivo de retorno da NFSe gerada : " + ex.Message);
                             }
                             finally
                             {
@@ -1134,9 +1134,9 @@ namespace QUAVIREX.NFSe.Business
                 // saved, and the error goes only to the log.
                 tbLote.Save(this.globalManager);
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                GravaLog(v.Message);
+                GravaLog(ex.Message);
             }
         }
 
@@ -1304,9 +1304,9 @@ namespace QUAVIREX.NFSe.Business
                     GravaLog("Erro ao consultar situação de lote");
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                GravaLog(v.Message);
+                GravaLog(ex.Message);
             }
         }
 
@@ -1394,9 +1394,9 @@ namespace QUAVIREX.NFSe.Business
                     oNFSe.Save(this.globalManager);
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                GravaLog(v.Message);
+                GravaLog(ex.Message);
             }
         }
 
@@ -1429,9 +1429,9 @@ namespace QUAVIREX.NFSe.Business
                     oNFSe.Save(this.globalManager);
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                GravaLog(v.Message);
+                GravaLog(ex.Message);
             }
         }
 
@@ -1469,9 +1469,9 @@ namespace QUAVIREX.NFSe.Business
                 NFSeServicos.SalvaXML(oParam.pastaEntrada + "CancelaNFSe" + numeroNFSe + ".xml",oCancelamento);
 
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                GravaLog(v.Message);
+                GravaLog(ex.Message);
             }
         }
 
@@ -1589,7 +1589,7 @@ namespace QUAVIREX.NFSe.Business
 
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
                 if (File.Exists(this.oParam.pastaEntrada + "ERRO_" + arquivoXML))
                 {
@@ -1607,7 +1607,7 @@ namespace QUAVIREX.NFSe.Business
                     File.Delete(this.oParam.pastaEntrada + "ass" + arquivoXML);
                 }
 
-                GravaLog(v.Message);
+                GravaLog(ex.Message);
             }
 
             // MessageBox.Show is modal, so the calling loop waits here until the message is
@@ -1700,9 +1700,9 @@ namespace QUAVIREX.NFSe.Business
                     }
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                this.GravaLog(v.Message);
+                this.GravaLog(ex.Message);
             }
         }
 

@@ -40,9 +40,9 @@ namespace QUAVIREX.NFSe.Business
                 //Executa o método Deserialize e o Cast para o tipo informado
                 objetoRetorno =  xmlserializer.Deserialize(file);
             }
-            catch (Exception eXceptioN)
+            catch (Exception ex)
             {
-                throw eXceptioN;
+                throw ex;
             }
             finally
             {
