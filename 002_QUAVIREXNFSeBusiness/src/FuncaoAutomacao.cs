@@ -233,13 +233,13 @@ namespace QUAVIREX.NFSe.Business
                         string RPSStr = "RPS" + oArquivo.Name.Substring(3);
                         this.ListaDeNotasVisualizar.Add(RPSStr);
 
-                        string RPSStr2 = RPSStr.Replace("RPS", "").Replace(".xml", "");
+                        string numeroSerieRPS = RPSStr.Replace("RPS", "").Replace(".xml", "");
                         RPSQry oRPSExists = new RPSQry();
                         // Number and serie are stored with leading spaces and zeros removed. For
                         // example, "000000000000123" becomes "123". The rRPS file name later pads
                         // them back to 15 and 5 characters.
-                        oRPSExists.numeroRPS = RPSStr2.Substring(0, 15).TrimStart(charsParaTrim);
-                        oRPSExists.serieRPS = RPSStr2.Substring(15).TrimStart(charsParaTrim);
+                        oRPSExists.numeroRPS = numeroSerieRPS.Substring(0, 15).TrimStart(charsParaTrim);
+                        oRPSExists.serieRPS = numeroSerieRPS.Substring(15).TrimStart(charsParaTrim);
                         oRPSExists.empresa = this.oParam.empresa;
                         // RPSNaFila limits the search to RPS already queued. A file with a match
                         // is still listed for viewing but is not sent again.
@@ -267,7 +267,7 @@ namespace QUAVIREX.NFSe.Business
             {
                 int LoteRPS, CodigoDoResultado = 0;
                 int j, k = 0;
-                String RPSStr, RPSStr2;
+                String RPSStr, numeroSerieRPS;
                 string DescricaoErros = "";
                 bool achou = false;
                 char[] charsParaTrim = new char[] { ' ', '0' };
@@ -325,15 +325,15 @@ namespace QUAVIREX.NFSe.Business
                 while ((j < QtdeRPSLote))
                 {
                     RPSStr = ListaDeNotasProcessar[j].ToString();
-                    RPSStr2 = RPSStr.Replace("RPS", "").Replace(".xml", "");
+                    numeroSerieRPS = RPSStr.Replace("RPS", "").Replace(".xml", "");
 
                     // default é valido
                     codigoSituacao = TipoCodigoSituacaoRPS.Validado;
                     DescricaoErros = "";
 
                     oRPS = new RPS();
-                    oRPS.numeroRPS = RPSStr2.Substring(0, 15).TrimStart(charsParaTrim);
-                    oRPS.serieRPS = RPSStr2.Substring(15).TrimStart(charsParaTrim);
+                    oRPS.numeroRPS = numeroSerieRPS.Substring(0, 15).TrimStart(charsParaTrim);
+                    oRPS.serieRPS = numeroSerieRPS.Substring(15).TrimStart(charsParaTrim);
                     oRPS.empresa = this.oParam.empresa;
                     oRPS.numeroLote = LoteRPS;
                     oRPS.errosValidacaoXML = DescricaoErros;
@@ -1188,7 +1188,7 @@ namespace QUAVIREX.NFSe.Business
                                      * Erro ao processar lote
                                      */
                                     //Cria uma variável de controle caso seja retornado uma inforamação do tipo não esperado
-                                    bool oUtilControles = false;
+                                    bool temMensagensLote = false;
                                     ConsultarLoteRpsEnvio oRequestLote = new ConsultarLoteRpsEnvio();
                                     oRequestLote.Prestador = oRequest.Prestador;
                                     oRequestLote.Protocolo = oRequest.Protocolo;
@@ -1198,7 +1198,7 @@ namespace QUAVIREX.NFSe.Business
                                     if (oRespostaLote.Item.GetType() == typeof(ListaMensagemRetornoLote))
                                     {
                                         //Cria a variável de controle para indicar que existe um retorno dos dados
-                                        oUtilControles = true;
+                                        temMensagensLote = true;
                                         tcMensagemRetornoLote[] vMensagemLote = ((ListaMensagemRetornoLote)oRespostaLote.Item).MensagemRetorno;
                                         foreach (tcMensagemRetornoLote mensagemLote in vMensagemLote)
                                         {
@@ -1217,7 +1217,7 @@ namespace QUAVIREX.NFSe.Business
                                         }
                                     }
                                     //Caso haja status de retorno, atualiza para rejeitado
-                                    if (oUtilControles)
+                                    if (temMensagensLote)
                                     {
                                         tbLote.codigoSituacao = TipoCodigoSituacaoLote.Rejeitado;
                                     }

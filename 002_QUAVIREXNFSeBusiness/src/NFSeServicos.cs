@@ -104,13 +104,13 @@ namespace QUAVIREX.NFSe.Business
             }
         }
 
-        public static void SalvaXML(string filename, object objSomeObject)
+        public static void SalvaXML(string filename, object obj)
         {
      
             MemoryStream objMemory = new MemoryStream();
 
             //Cria o objeto XMLSerializer
-            XmlSerializer xmlserializer = new XmlSerializer(objSomeObject.GetType());
+            XmlSerializer xmlserializer = new XmlSerializer(obj.GetType());
 
             // UTF8Encoding(false) leaves out the byte order mark, so the buffer starts with the
             // XML declaration. File.CreateText then writes the text as UTF-8 without a mark as
@@ -118,7 +118,7 @@ namespace QUAVIREX.NFSe.Business
             XmlTextWriter xmlwriter = new XmlTextWriter(objMemory, new UTF8Encoding(false));
 
             //Executa o método Serialize passando o objeto
-            xmlserializer.Serialize(xmlwriter, objSomeObject);
+            xmlserializer.Serialize(xmlwriter, obj);
 
             // BaseStream is the same MemoryStream given to the writer; ToArray returns all bytes
             // written, regardless of the stream position.
