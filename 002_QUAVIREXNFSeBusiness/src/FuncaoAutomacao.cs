@@ -278,10 +278,8 @@ namespace QUAVIREX.NFSe.Business
                 Lote oLote;
 
                 LoteQry loteQry = new LoteQry();
-                RPSQry RPSQry = new RPSQry();
 
                 loteQry.empresa = this.oParam.empresa;
-                RPSQry.empresa = this.oParam.empresa;
 
                 XmlDocument XMLDoc = new XmlDocument();
 
@@ -572,12 +570,11 @@ namespace QUAVIREX.NFSe.Business
                     {
                         NFSeServicos.SalvaXML(oParam.pastaSaida + "lote-" + LoteRPS + ".xml", o_GeraLoteRPSEnvio);
                     }
-                    string certificado = oParam.certificado;
-                                     // The ".xml" to "-ass.xml" replacement produces
-                                     // lote-N-ass.xml. EnviaEnvelope loads that exact file from
-                                     // pastaSaida, so it has to stay on disk until the lote is
-                                     // sent.
-                                     int codigoAssinatura = NFSeUtils.AssinaXML(certificado, oParam.pastaSaida + "lote-" + LoteRPS + ".xml", "LoteRps", ".xml", "-ass.xml",oParam.usaWService);                    
+                    // The ".xml" to "-ass.xml" replacement produces
+                    // lote-N-ass.xml. EnviaEnvelope loads that exact file from
+                    // pastaSaida, so it has to stay on disk until the lote is
+                    // sent.
+                    int codigoAssinatura = NFSeUtils.AssinaXML(oParam.certificado, oParam.pastaSaida + "lote-" + LoteRPS + ".xml", "LoteRps", ".xml", "-ass.xml",oParam.usaWService);
 
                     /*
                     *  Salva na tabela o lote consistido

@@ -206,7 +206,7 @@ namespace QUAVIREX.NFSe.Business
             queryobject.CreateParameters(command);
 
             // Joining the current transaction lets the maximum see rows already inserted in it.
-            if (clientEnvironment.transaction != null) ((IDbCommand)command).Transaction = clientEnvironment.transaction;
+            if (clientEnvironment.transaction != null) command.Transaction = clientEnvironment.transaction;
 
             try
             {

@@ -143,8 +143,7 @@ namespace QUAVIREX.NFSe.Business
             {
                 TreeXML.Nodes.Clear();
                 TreeXML.Nodes.Add(new System.Windows.Forms.TreeNode(xmlDoc.DocumentElement.Name));
-                System.Windows.Forms.TreeNode tNode = new System.Windows.Forms.TreeNode();
-                tNode = TreeXML.Nodes[0];
+                System.Windows.Forms.TreeNode tNode = TreeXML.Nodes[0];
                 AddNode(xmlDoc.DocumentElement, tNode);
                 if (Expande)
                     TreeXML.ExpandAll();
@@ -173,8 +172,7 @@ namespace QUAVIREX.NFSe.Business
                 sr.Dispose();
 
                 AssinaturaDigital oAD = new AssinaturaDigital();
-                X509Certificate2 oX509Cert = new X509Certificate2();
-                oX509Cert = Certificado.BuscaNome(NomeCertificado, usaWService);
+                X509Certificate2 oX509Cert = Certificado.BuscaNome(NomeCertificado, usaWService);
 
                 int iRetorno = oAD.Assinar(arquivoXML, SUri, oX509Cert);
                 if (iRetorno == 0)
@@ -197,7 +195,7 @@ namespace QUAVIREX.NFSe.Business
         /// </summary>
         public static string SelecionaCertificado(Boolean usaWService)
         {
-            X509Certificate2 cert = new X509Certificate2();
+            X509Certificate2 cert;
             try
             {
                 cert = Certificado.BuscaNome(string.Empty, usaWService);
