@@ -143,7 +143,7 @@ namespace QUAVIREX.NFSe.Business
                 oLoteQry.empresa = oParam.empresa;
                 // Only lotes stored with situation code "0" are sent here. A lote created above in
                 // this same pass is sent straight away.
-                oLoteQry.codigoSituacao = "0";
+                oLoteQry.codigoSituacao = ((int)TipoCodigoSituacaoLote.NaoEnviado).ToString();
 
                 // This includes lotes left with erroEnvio set by an earlier pass. EnviaEnvelope
                 // checks those with the service before sending again.
@@ -699,7 +699,7 @@ namespace QUAVIREX.NFSe.Business
             }
             catch (Exception ex)
             {
-                CodigoDoResultado = 9;
+                CodigoDoResultado = (int)TipoCodigoSituacaoRPS.ExcecaoAssinatura;
                 DescricaoErros = "Exceção - " + ex.Message;
             }
         }
@@ -1167,7 +1167,7 @@ namespace QUAVIREX.NFSe.Business
                         {
                             switch (Convert.ToInt32(oResposta.Items[i]))
                             {
-                                case 1://Número de lote inexistente
+                                case (int)TipoConsultaSituacaoLote.NaoRecebido://Número de lote inexistente
                                     if (tbLote.codigoSituacao == TipoCodigoSituacaoLote.Pendente)
                                     {
                                         // The service does not know the lote, so it goes back to
@@ -1176,11 +1176,11 @@ namespace QUAVIREX.NFSe.Business
                                         tbLote.Save(this.globalManager);
                                     }
                                     break;
-                                case 2://Lote não consistido
+                                case (int)TipoConsultaSituacaoLote.NaoProcessado://Lote não consistido
                                     // The lote stays Pendente and is polled again on the next
                                     // pass.
                                     break;
-                                case 3:
+                                case (int)TipoConsultaSituacaoLote.ProcessadoErro:
                                     /*
                                      * Erro ao processar lote
                                      */
@@ -1228,7 +1228,7 @@ namespace QUAVIREX.NFSe.Business
 
                                     tbLote.Save(this.globalManager);
                                     break;
-                                case 4:
+                                case (int)TipoConsultaSituacaoLote.ProcessadoSucesso:
 
                                     /*
                                      * Processamento sucesso
@@ -1374,7 +1374,7 @@ namespace QUAVIREX.NFSe.Business
 
                 // Notes with situation code "0" are printed once and then marked Impressa, which
                 // takes them out of this query.
-                oNFSeQry.codigoSituacao = "0";
+                oNFSeQry.codigoSituacao = ((int)TipoCodigoSituacaoNFSe.Recebida).ToString();
                 oNFSeQry.empresa = oParam.empresa;
 
                 ArrayList oNFSes = NFSeDAL.Instance.GetInstances(oNFSeQry, globalManager);
@@ -1409,7 +1409,7 @@ namespace QUAVIREX.NFSe.Business
 
                 // Notes with situation code "3" are printed again and then marked Impressa, so
                 // each one is reprinted only once.
-                oNFSeQry.codigoSituacao = "3";
+                oNFSeQry.codigoSituacao = ((int)TipoCodigoSituacaoNFSe.Reimpressao).ToString();
                 oNFSeQry.empresa = oParam.empresa;
 
                 ArrayList oNFSes = NFSeDAL.Instance.GetInstances(oNFSeQry, globalManager);
@@ -1453,7 +1453,7 @@ namespace QUAVIREX.NFSe.Business
 
                 oCancelamento.InfPedidoCancelamento.IdentificacaoNfse = new tcIdentificacaoNfse();
                 oCancelamento.InfPedidoCancelamento.Id = "1";
-                oCancelamento.InfPedidoCancelamento.CodigoCancelamento = "2";
+                oCancelamento.InfPedidoCancelamento.CodigoCancelamento = ((int)TipoCodigoCancelamentoNFSe.ServicoNaoConcluido).ToString();
                 oCancelamento.InfPedidoCancelamento.IdentificacaoNfse.Numero = numeroNFSe;
                 oCancelamento.InfPedidoCancelamento.IdentificacaoNfse.Cnpj = oParam.empresa;
                 oCancelamento.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal

@@ -186,7 +186,7 @@ namespace QUAVIREX.NFSe.Business
                 oX509Cert.Reset();
                 return iRetorno;
             }
-            else return 11; //Arquivo NAO EXISTE
+            else return (int)TipoCodigoSituacaoRPS.ArquivoRPSNaoEncontrado; //Arquivo NAO EXISTE
         }
 
         /// <summary>
