@@ -930,7 +930,7 @@ namespace QUAVIREX.NFSe.Business
                                 RPS oRps = (RPS)RPSDAL.Instance.Find(
                                     oRpsEnvio.InfRps.IdentificacaoRps.Numero + "|" +
                                     oRpsEnvio.InfRps.IdentificacaoRps.Serie + "|" +
-                                    oParam.empresa + "|" + oLoteRpsEnvio.LoteRps.NumeroLote, globalManager); ;
+                                    oParam.empresa + "|" + oLoteRpsEnvio.LoteRps.NumeroLote, globalManager);
 
                                 oRps.codigoSituacao = TipoCodigoSituacaoRPS.Rejeitado;
                                 oRps.errosValidacaoXML = "Erro de processamento do lote";
@@ -960,7 +960,7 @@ namespace QUAVIREX.NFSe.Business
                                 RPS oRps = (RPS)RPSDAL.Instance.Find(
                                     oRpsEnvio.InfRps.IdentificacaoRps.Numero + "|" +
                                     oRpsEnvio.InfRps.IdentificacaoRps.Serie + "|" +
-                                    oParam.empresa + "|" + numLote, globalManager); ;
+                                    oParam.empresa + "|" + numLote, globalManager);
 
                                 oRps.codigoSituacao = TipoCodigoSituacaoRPS.Enviado;
                                 oRps.Save(this.globalManager);
@@ -1010,7 +1010,7 @@ namespace QUAVIREX.NFSe.Business
                             RPS oRps = (RPS)RPSDAL.Instance.Find(
                                 oRpsEnvio.InfRps.IdentificacaoRps.Numero + "|" +
                                 oRpsEnvio.InfRps.IdentificacaoRps.Serie + "|" +
-                                oParam.empresa + "|" + oGeraLoteRpsEnvio.LoteRps.NumeroLote, globalManager); ;
+                                oParam.empresa + "|" + oGeraLoteRpsEnvio.LoteRps.NumeroLote, globalManager);
 
                             oRps.codigoSituacao = TipoCodigoSituacaoRPS.Rejeitado;
                             oRps.errosValidacaoXML = "Erro de processamento do lote";
@@ -1033,7 +1033,7 @@ namespace QUAVIREX.NFSe.Business
                             RPS oRps = (RPS)RPSDAL.Instance.Find(
                                 oRpsEnvio.InfRps.IdentificacaoRps.Numero + "|" +
                                 oRpsEnvio.InfRps.IdentificacaoRps.Serie + "|" +
-                                oParam.empresa + "|" + oGeraLoteRpsEnvio.LoteRps.NumeroLote, globalManager); ;
+                                oParam.empresa + "|" + oGeraLoteRpsEnvio.LoteRps.NumeroLote, globalManager);
 
                             oRps.codigoSituacao = TipoCodigoSituacaoRPS.Rejeitado;
                             oRps.errosValidacaoXML = "Erro de processamento do lote";
@@ -1050,7 +1050,7 @@ namespace QUAVIREX.NFSe.Business
                             RPS oRps = (RPS)RPSDAL.Instance.Find(
                                 oMsgErro.IdentificacaoRps.Numero + "|" +
                                 oMsgErro.IdentificacaoRps.Serie + "|" +
-                                oParam.empresa + "|" + oGeraLoteRpsEnvio.LoteRps.NumeroLote, globalManager); ;
+                                oParam.empresa + "|" + oGeraLoteRpsEnvio.LoteRps.NumeroLote, globalManager);
 
                             oRps.errosValidacaoXML = oMsgErro.Codigo + " - " + oMsgErro.Mensagem;
                             oRps.Save(this.globalManager);
@@ -1071,7 +1071,7 @@ namespace QUAVIREX.NFSe.Business
                             RPS oRps = (RPS)RPSDAL.Instance.Find(
                                 oNota.Nfse.InfNfse.IdentificacaoRps.Numero + "|" +
                                 oNota.Nfse.InfNfse.IdentificacaoRps.Serie + "|" +
-                                oParam.empresa + "|" + numLote.ToString(), globalManager); ;
+                                oParam.empresa + "|" + numLote.ToString(), globalManager);
 
                             NFSe oNFSe = new NFSe();
 
@@ -1202,7 +1202,7 @@ namespace QUAVIREX.NFSe.Business
                                             RPS oRps = (RPS)RPSDAL.Instance.Find(
                                                 mensagemLote.IdentificacaoRps.Numero + "|" +
                                                 mensagemLote.IdentificacaoRps.Serie + "|" + oParam.empresa + "|" +
-                                                tbLote.numeroLote.ToString(), globalManager); ;
+                                                tbLote.numeroLote.ToString(), globalManager);
 
                                             oRps.codigoSituacao = TipoCodigoSituacaoRPS.Rejeitado;
                                             oRps.errosValidacaoXML = mensagemLote.Codigo + " - " + mensagemLote.Mensagem;
@@ -1247,7 +1247,7 @@ namespace QUAVIREX.NFSe.Business
                                             RPS oRps = (RPS)RPSDAL.Instance.Find(
                                                 oNota.Nfse.InfNfse.IdentificacaoRps.Numero + "|" +
                                                 oNota.Nfse.InfNfse.IdentificacaoRps.Serie + "|" + oParam.empresa + "|" +
-                                                tbLote.numeroLote.ToString(), globalManager); ;
+                                                tbLote.numeroLote.ToString(), globalManager);
 
                                             NFSe oNFSe = new NFSe();
 
