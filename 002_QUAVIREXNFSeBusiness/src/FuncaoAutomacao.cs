@@ -1535,7 +1535,7 @@ namespace QUAVIREX.NFSe.Business
                         }
 
                         oNFSe.erroCancelamento = erros;
-                        oNFSe.xmlCancelamentoRetorno = NFSeServicos.GetXML((ListaMensagemRetorno)oResposta.Item);
+                        oNFSe.xmlCancelamentoRetorno = NFSeServicos.GetXML(oResposta.Item);
                         oNFSe.Save(this.globalManager);
 
                         if (File.Exists(oParam.pastaEntrada + "ass" + arquivoXML))
@@ -1561,7 +1561,7 @@ namespace QUAVIREX.NFSe.Business
 
                         oNFSe.xmlNFSe = NFSeServicos.GetXML(oCompNFSe);
                         oNFSe.codigoSituacao = TipoCodigoSituacaoNFSe.Cancelada;
-                        oNFSe.xmlCancelamentoRetorno = NFSeServicos.GetXML((tcCancelamentoNfse)oResposta.Item);
+                        oNFSe.xmlCancelamentoRetorno = NFSeServicos.GetXML(oResposta.Item);
                         oNFSe.Save(this.globalManager);
 
                         File.Delete(oParam.pastaEntrada + arquivoXML);
