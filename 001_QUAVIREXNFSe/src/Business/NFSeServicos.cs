@@ -100,19 +100,19 @@ namespace QUAVIREX.NFSe.Business
         /// Salvar um Objeto no formato XML.
         /// </summary>
         /// <param name="filename">Nome do arquivo que será salvo.</param>
-        /// <param name="objSomeObject">Objeto que será salvo.</param>
-        public static void SalvaXML(String filename, Object objSomeObject)
+        /// <param name="obj">Objeto que será salvo.</param>
+        public static void SalvaXML(String filename, Object obj)
         {
             // Serializes to memory first so the file is only created after serialization has
             // succeeded.
             MemoryStream memoryStream = new MemoryStream();
-            XmlSerializer objXMLSerializer = new XmlSerializer(objSomeObject.GetType());
+            XmlSerializer objXMLSerializer = new XmlSerializer(obj.GetType());
             // UTF8Encoding(false) keeps a byte order mark out of the buffer, so the decoded string
             // does not start with an invisible U+FEFF character.
             XmlTextWriter objXmlTextWriter = new XmlTextWriter(memoryStream, new UTF8Encoding(false));
 
             // Serialize using the XmlTextWriter.
-            objXMLSerializer.Serialize(objXmlTextWriter, objSomeObject);
+            objXMLSerializer.Serialize(objXmlTextWriter, obj);
             // Get the BaseStream of the XmlTextWriter which in this case is the memory stream
             //that we just wrote the serialized content to.
             memoryStream = (MemoryStream)objXmlTextWriter.BaseStream;
