@@ -532,14 +532,14 @@ namespace QUAVIREX.NFSe.Business
                     if (erro != string.Empty)
 					{
 						// Code 8 is read by the caller as XMLForaDaEspecificacao.
-						CodigoDoResultado = 8;
+						CodigoDoResultado = (int)TipoCodigoSituacaoRPS.XMLForaDaEspecificacao;
 						DescricaoErros = erro;
 					}
 				}
 			}
 			catch(Exception e)
 			{
-				CodigoDoResultado = 9;
+				CodigoDoResultado = (int)TipoCodigoSituacaoRPS.ExcecaoAssinatura;
 				DescricaoErros = "Exceção - " + e.Message;
 			}
 		}
@@ -847,7 +847,7 @@ namespace QUAVIREX.NFSe.Business
 						{
 							switch (Convert.ToInt32(retorno.Items[conta]))
 							{
-								case 1: //Não Recebido
+								case (int)TipoConsultaSituacaoLote.NaoRecebido: //Não Recebido
 									// A batch the service did not receive goes back from Pendente
 									// to NaoEnviado. Batches in any other status are left
 									// unchanged.
@@ -857,9 +857,9 @@ namespace QUAVIREX.NFSe.Business
 										tbLote.Save(Program.globalManager);
 									}	
 									break;
-								case 2: //Não Processado
+								case (int)TipoConsultaSituacaoLote.NaoProcessado: //Não Processado
 									break;
-								case 3: //Processado com Erro
+								case (int)TipoConsultaSituacaoLote.ProcessadoErro: //Processado com Erro
 									var loteRejeitado = false;
 
 									// With processing errors, each RPS is checked on its own: an
@@ -977,7 +977,7 @@ namespace QUAVIREX.NFSe.Business
 									}
 									tbLote.Save(Program.globalManager);
 									break;
-								case 4: //Processado com Sucesso
+								case (int)TipoConsultaSituacaoLote.ProcessadoSucesso: //Processado com Sucesso
 									// The batch is marked Finalizado before the NFSe list is
 									// fetched. A failure in the fetch leaves it finalized with no
 									// notes stored.
@@ -1057,7 +1057,7 @@ namespace QUAVIREX.NFSe.Business
 
 			var tbLote = new LoteQry();
 			// Only batches with status code "1" are checked, and each check saves its own result.
-			tbLote.codigoSituacao = "1";
+			tbLote.codigoSituacao = ((int)TipoCodigoSituacaoLote.Pendente).ToString();
 			ArrayList lotesPendentes = LoteDAL.Instance.GetInstances(tbLote, Program.globalManager);
 
 			foreach (Lote l in lotesPendentes)
@@ -1107,7 +1107,7 @@ namespace QUAVIREX.NFSe.Business
 				NFSeQry tbNFSeQry = new NFSeQry();
 				// Only notes with status code "0" are printed. Each is marked Impressa as soon as
 				// it is printed, so it is not printed again.
-				tbNFSeQry.codigoSituacao = "0";
+				tbNFSeQry.codigoSituacao = ((int)TipoCodigoSituacaoNFSe.Recebida).ToString();
 				tbNFSeQry.empresa = Program.oParam.empresa;
 				ArrayList tbNFSes = NFSeDAL.Instance.GetInstances(tbNFSeQry, Program.globalManager);
 
@@ -1136,7 +1136,7 @@ namespace QUAVIREX.NFSe.Business
 				NFSeQry tbNFSeQry = new NFSeQry();
                 // Reprinting takes the notes with status code "3". The status is set to Impressa
                 // again after each print.
-                tbNFSeQry.codigoSituacao = "3";
+                tbNFSeQry.codigoSituacao = ((int)TipoCodigoSituacaoNFSe.Reimpressao).ToString();
 				tbNFSeQry.empresa = Program.oParam.empresa;
 				ArrayList tbNFSes = NFSeDAL.Instance.GetInstances(tbNFSeQry, Program.globalManager);
 
@@ -1181,7 +1181,7 @@ namespace QUAVIREX.NFSe.Business
 				pedidoCancelamento.InfPedidoCancelamento.IdentificacaoNfse = new tcIdentificacaoNfse();
 				
 				pedidoCancelamento.InfPedidoCancelamento.Id = "1";
-				pedidoCancelamento.InfPedidoCancelamento.CodigoCancelamento = "2";
+				pedidoCancelamento.InfPedidoCancelamento.CodigoCancelamento = ((int)TipoCodigoCancelamentoNFSe.ServicoNaoConcluido).ToString();
 				pedidoCancelamento.InfPedidoCancelamento.IdentificacaoNfse.Numero = numeroNFSe;
 				pedidoCancelamento.InfPedidoCancelamento.IdentificacaoNfse.Cnpj = Program.oParam.empresa;
 				pedidoCancelamento.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal = ((tcCompNfse)NFSeServicos.CarregaXML_STR(tbNFSe.xmlNFSe, typeof(tcCompNfse))).Nfse.InfNfse.PrestadorServico.IdentificacaoPrestador.InscricaoMunicipal;
