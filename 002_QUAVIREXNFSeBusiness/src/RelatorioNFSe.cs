@@ -150,98 +150,98 @@ namespace QUAVIREX.NFSe.Business
                 rv.LocalReport.SetParameters(new ReportParameter[] { rp1 });
                 // Invoice key is "number|company", the same shape as the batch key.
                 NFSe oNFSe = ((NFSe)NFSeDAL.Instance.Find(NumeroNFSe + "|" + oParam.empresa, globalManager));
-                tcCompNfse oNFSeServicos = (tcCompNfse)NFSeServicos.CarregaXML_STR(oNFSe.xmlNFSe, typeof(tcCompNfse));
-                tcInfNfse NFSe_Definicao = oNFSeServicos.Nfse.InfNfse;
+                tcCompNfse oCompNfse = (tcCompNfse)NFSeServicos.CarregaXML_STR(oNFSe.xmlNFSe, typeof(tcCompNfse));
+                tcInfNfse NFSe_Definicao = oCompNfse.Nfse.InfNfse;
 
 
-                ArrayList array01 = new ArrayList();
-                array01.Add(NFSe_Definicao);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcInfNFSe", array01));
+                ArrayList arrayInfNFSe = new ArrayList();
+                arrayInfNFSe.Add(NFSe_Definicao);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcInfNFSe", arrayInfNFSe));
 
                 // Each report data source needs a list, so every XML section is wrapped in a
                 // one-element array whose name must match the dataset in Report1.rdlc.
-                tcIdentificacaoRps[] array02 = new tcIdentificacaoRps[1];
-                array02.SetValue(NFSe_Definicao.IdentificacaoRps, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIdentificacaoRps", array02));
+                tcIdentificacaoRps[] arrayRps = new tcIdentificacaoRps[1];
+                arrayRps.SetValue(NFSe_Definicao.IdentificacaoRps, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIdentificacaoRps", arrayRps));
 
-                tcDadosConstrucaoCivil[] array03 = new tcDadosConstrucaoCivil[1];
-                array03.SetValue(NFSe_Definicao.ConstrucaoCivil, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcDadosConstrucaoCivil", array03));
+                tcDadosConstrucaoCivil[] arrayConstrucao = new tcDadosConstrucaoCivil[1];
+                arrayConstrucao.SetValue(NFSe_Definicao.ConstrucaoCivil, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcDadosConstrucaoCivil", arrayConstrucao));
 
-                tcIdentificacaoIntermediarioServico[] array04 = new tcIdentificacaoIntermediarioServico[1];
-                array04.SetValue(NFSe_Definicao.IntermediarioServico, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIntermediarioServico", array04));
+                tcIdentificacaoIntermediarioServico[] arrayInterServico = new tcIdentificacaoIntermediarioServico[1];
+                arrayInterServico.SetValue(NFSe_Definicao.IntermediarioServico, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIntermediarioServico", arrayInterServico));
 
-                tcIdentificacaoOrgaoGerador[] array05 = new tcIdentificacaoOrgaoGerador[1];
-                array05.SetValue(NFSe_Definicao.OrgaoGerador, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIdentificacaoOrgaoGerador", array05));
+                tcIdentificacaoOrgaoGerador[] arrayOrgGerador = new tcIdentificacaoOrgaoGerador[1];
+                arrayOrgGerador.SetValue(NFSe_Definicao.OrgaoGerador, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIdentificacaoOrgaoGerador", arrayOrgGerador));
 
-                tcDadosPrestador[] array06 = new tcDadosPrestador[1];
-                array06.SetValue(NFSe_Definicao.PrestadorServico, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador", array06));
+                tcDadosPrestador[] arrayPrestador = new tcDadosPrestador[1];
+                arrayPrestador.SetValue(NFSe_Definicao.PrestadorServico, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador", arrayPrestador));
 
-                tcDadosServico[] array07 = new tcDadosServico[1];
-                array07.SetValue(NFSe_Definicao.Servico, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcServico", array07));
+                tcDadosServico[] arrayServico = new tcDadosServico[1];
+                arrayServico.SetValue(NFSe_Definicao.Servico, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcServico", arrayServico));
 
-                tcDadosTomador[] array08 = new tcDadosTomador[1];
-                array08.SetValue(NFSe_Definicao.TomadorServico, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador", array08));
+                tcDadosTomador[] arrayTomador = new tcDadosTomador[1];
+                arrayTomador.SetValue(NFSe_Definicao.TomadorServico, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador", arrayTomador));
 
                 // The intermediary is optional; when it is missing the array keeps a null element
                 // so the dataset still exists.
-                tcCpfCnpj[] array09 = new tcCpfCnpj[1];
+                tcCpfCnpj[] arrayCpfCnpj = new tcCpfCnpj[1];
                 if (NFSe_Definicao.IntermediarioServico != null)
                 {
-                    array09.SetValue(NFSe_Definicao.IntermediarioServico.CpfCnpj, 0);
+                    arrayCpfCnpj.SetValue(NFSe_Definicao.IntermediarioServico.CpfCnpj, 0);
                 }
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIntermediarioServico_tcCpfCnpj", array09));
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcIntermediarioServico_tcCpfCnpj", arrayCpfCnpj));
 
-                tcContato[] array10 = new tcContato[1];
-                array10.SetValue(NFSe_Definicao.PrestadorServico.Contato, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador_tcContato", array10));
+                tcContato[] arrayContato = new tcContato[1];
+                arrayContato.SetValue(NFSe_Definicao.PrestadorServico.Contato, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador_tcContato", arrayContato));
 
-                tcEndereco[] array11 = new tcEndereco[1];
-                array11.SetValue(NFSe_Definicao.PrestadorServico.Endereco, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador_tcEndereco", array11));
+                tcEndereco[] arrayEndereco = new tcEndereco[1];
+                arrayEndereco.SetValue(NFSe_Definicao.PrestadorServico.Endereco, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador_tcEndereco", arrayEndereco));
 
-                tcIdentificacaoPrestador[] array12 = new tcIdentificacaoPrestador[1];
-                array12.SetValue(NFSe_Definicao.PrestadorServico.IdentificacaoPrestador, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador_tcIdentificacaoPrestador", array12));
+                tcIdentificacaoPrestador[] arrayIdentPrestador = new tcIdentificacaoPrestador[1];
+                arrayIdentPrestador.SetValue(NFSe_Definicao.PrestadorServico.IdentificacaoPrestador, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcPrestador_tcIdentificacaoPrestador", arrayIdentPrestador));
 
-                tcValores[] array13 = new tcValores[1];
-                array13.SetValue(NFSe_Definicao.Servico.Valores, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcServico_tcValores", array13));
+                tcValores[] arrayValores = new tcValores[1];
+                arrayValores.SetValue(NFSe_Definicao.Servico.Valores, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcServico_tcValores", arrayValores));
 
-                tcContato[] array14 = new tcContato[1];
-                array14.SetValue(NFSe_Definicao.TomadorServico.Contato, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcContato", array14));
+                tcContato[] arrayContatoTomador = new tcContato[1];
+                arrayContatoTomador.SetValue(NFSe_Definicao.TomadorServico.Contato, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcContato", arrayContatoTomador));
 
-                tcEndereco[] array15 = new tcEndereco[1];
-                array15.SetValue(NFSe_Definicao.TomadorServico.Endereco, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcEndereco", array15));
+                tcEndereco[] arrayEnderecoTomador = new tcEndereco[1];
+                arrayEnderecoTomador.SetValue(NFSe_Definicao.TomadorServico.Endereco, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcEndereco", arrayEnderecoTomador));
 
-                tcCpfCnpj[] array16 = new tcCpfCnpj[1];
-                array16.SetValue(NFSe_Definicao.TomadorServico.IdentificacaoTomador.CpfCnpj, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcIdentificacaoTomador_tcCpfCnpj", array16));
+                tcCpfCnpj[] arrayCpfCnpjTomador = new tcCpfCnpj[1];
+                arrayCpfCnpjTomador.SetValue(NFSe_Definicao.TomadorServico.IdentificacaoTomador.CpfCnpj, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcIdentificacaoTomador_tcCpfCnpj", arrayCpfCnpjTomador));
 
-                tcIdentificacaoTomador[] array17 = new tcIdentificacaoTomador[1];
-                array17.SetValue(NFSe_Definicao.TomadorServico.IdentificacaoTomador, 0);
-                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcIdentificacaoTomador", array17));
+                tcIdentificacaoTomador[] arrayIdentTomador = new tcIdentificacaoTomador[1];
+                arrayIdentTomador.SetValue(NFSe_Definicao.TomadorServico.IdentificacaoTomador, 0);
+                rv.LocalReport.DataSources.Add(new ReportDataSource("tcTomador_tcIdentificacaoTomador", arrayIdentTomador));
 
-                DadosComplementaresRelatorio[] array18 = new DadosComplementaresRelatorio[1];
-                array18[0] = new DadosComplementaresRelatorio();
+                DadosComplementaresRelatorio[] arrayDadosComplementares = new DadosComplementaresRelatorio[1];
+                arrayDadosComplementares[0] = new DadosComplementaresRelatorio();
                 // Town names come from the Municipio table by IBGE-style numeric code; a code not
                 // found there causes the null return.
-                array18[0].municipioPrestador = ((Municipio)MunicipioDAL.Instance.Find(NFSe_Definicao.PrestadorServico.Endereco.CodigoMunicipio.ToString(),
+                arrayDadosComplementares[0].municipioPrestador = ((Municipio)MunicipioDAL.Instance.Find(NFSe_Definicao.PrestadorServico.Endereco.CodigoMunicipio.ToString(),
                                                                     globalManager)).nomeMunicipio;
-                array18[0].municipioServico = ((Municipio)MunicipioDAL.Instance.Find(NFSe_Definicao.Servico.CodigoMunicipio.ToString(),
+                arrayDadosComplementares[0].municipioServico = ((Municipio)MunicipioDAL.Instance.Find(NFSe_Definicao.Servico.CodigoMunicipio.ToString(),
                                                                     globalManager)).nomeMunicipio;
-                array18[0].municipioTomador = ((Municipio)MunicipioDAL.Instance.Find(NFSe_Definicao.TomadorServico.Endereco.CodigoMunicipio.ToString(),
+                arrayDadosComplementares[0].municipioTomador = ((Municipio)MunicipioDAL.Instance.Find(NFSe_Definicao.TomadorServico.Endereco.CodigoMunicipio.ToString(),
                                                                     globalManager)).nomeMunicipio;
-                array18[0].naturezaOperacao = NFSeUtils.ObterDescricao((TipoNaturezaOperacao)NFSe_Definicao.NaturezaOperacao);
-                array18[0].numeroNFSe = NFSe_Definicao.Numero;
-                rv.LocalReport.DataSources.Add(new ReportDataSource("DadosComplementaresRelatorio", array18));
+                arrayDadosComplementares[0].naturezaOperacao = NFSeUtils.ObterDescricao((TipoNaturezaOperacao)NFSe_Definicao.NaturezaOperacao);
+                arrayDadosComplementares[0].numeroNFSe = NFSe_Definicao.Numero;
+                rv.LocalReport.DataSources.Add(new ReportDataSource("DadosComplementaresRelatorio", arrayDadosComplementares));
 
                 return rv;
             }
