@@ -271,9 +271,9 @@ namespace QUAVIREX.NFSe.Business
                 arrayCpfCnpjTomador.SetValue(vInfNFSe.TomadorServico.IdentificacaoTomador.CpfCnpj, 0);
                 retorno.LocalReport.DataSources.Add(new Microsoft.Reporting.WinForms.ReportDataSource("tcTomador_tcIdentificacaoTomador_tcCpfCnpj", arrayCpfCnpjTomador));
 
-                tcIdentificacaoTomador[] arrayIdentDesTomador = (new tcIdentificacaoTomador[1]);
-                arrayIdentDesTomador.SetValue(vInfNFSe.TomadorServico.IdentificacaoTomador, 0);
-                retorno.LocalReport.DataSources.Add(new Microsoft.Reporting.WinForms.ReportDataSource("tcTomador_tcIdentificacaoTomador", arrayIdentDesTomador));
+                tcIdentificacaoTomador[] arrayIdentTomador = (new tcIdentificacaoTomador[1]);
+                arrayIdentTomador.SetValue(vInfNFSe.TomadorServico.IdentificacaoTomador, 0);
+                retorno.LocalReport.DataSources.Add(new Microsoft.Reporting.WinForms.ReportDataSource("tcTomador_tcIdentificacaoTomador", arrayIdentTomador));
 
                 //Campos complementares do diretorio "DadosComplementaresRelatorio" que representa a classe "DadosComplementaresRelatorio" criada neste arquivo
                 DadosComplementaresRelatorio[] arrayDadosComplementares = new DadosComplementaresRelatorio[1];
