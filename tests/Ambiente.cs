@@ -74,9 +74,9 @@ namespace QUAVIREX.NFSe.Tests
                 new NpgsqlCommand("CREATE DATABASE nfse_test", cn).ExecuteNonQuery();
             }
             string dir = Saida;
-            while (!File.Exists(Path.Combine(dir, "002_QUAVIREXNFSeBusiness/Database/schema.sql")))
+            while (!File.Exists(Path.Combine(dir, "QUAVIREXNFSeBusiness/Database/schema.sql")))
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            Executa(File.ReadAllText(Path.Combine(dir, "002_QUAVIREXNFSeBusiness/Database/schema.sql")));
+            Executa(File.ReadAllText(Path.Combine(dir, "QUAVIREXNFSeBusiness/Database/schema.sql")));
             Executa(@"INSERT INTO Parametros (CNPJ, certificado, IMunicipal, QtdeRPSLoteSinc, QtdeRPSLoteAssinc,
                         TempoFechaLote, TamanhoLote, DiretorioRecibo, DiretorioEntrada, DiretorioSaida, DiretorioImpressao,
                         DiretorioNFSe, DiretorioXSD, NomeImpressora)

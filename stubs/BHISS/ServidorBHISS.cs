@@ -1,7 +1,7 @@
 // Substituto (stand-in) do web service de NFS-e BHISS da Prefeitura de Belo Horizonte
 // (ABRASF 1.00), que não pode ser usado aqui: serve às execuções locais e aos testes.
 // É um servidor HTTP (HttpListener em http://127.0.0.1:<porta>/) que fala o SOAP dos proxies
-// da biblioteca (002_QUAVIREXNFSeBusiness/src/WebReferences/NfseWSService.cs) e faz o trabalho do
+// da biblioteca (QUAVIREXNFSeBusiness/src/WebReferences/NfseWSService.cs) e faz o trabalho do
 // serviço com o que recebe: confere assinaturas, emite, consulta, cancela e substitui NFS-e.
 // O estado (lotes, notas, numeração) fica em memória e se perde quando ele para.
 //
